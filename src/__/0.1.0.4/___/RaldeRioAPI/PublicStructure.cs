@@ -1,0 +1,15 @@
+using System;
+
+namespace App.Printing
+{
+    #region Enumerated types
+    #endregion
+
+    #region Delegate (callback functions)
+
+    #endregion
+
+    #region Structures
+
+    #endregion
+}
