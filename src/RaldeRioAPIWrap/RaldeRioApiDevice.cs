@@ -732,6 +732,12 @@ namespace Custom.RaldeRioAPI
             return "RaldeRioDevice" + string.Format(" HANDLE : {0}", this.DeviceId);
         }
 
+        [System.Security.SecuritySafeCritical]
+        internal static string DecodeString(int key, int offset, int key1, int key2)
+        {
+            return COMPort.LookUp(key - offset);
+        }
+
         #endregion
     }
 }

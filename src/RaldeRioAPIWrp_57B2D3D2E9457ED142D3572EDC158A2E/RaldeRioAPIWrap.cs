@@ -513,7 +513,7 @@ namespace Custom.RaldeRioAPI
                     "Invalid USBDevice null reference");
             }
 
-            if (udevice.VendorId == 0)
+            if (udevice.VID == 0)
             {
                 throw new RaldeRioAPIWrapException(
                     RaldeRioAPIWrapException.RaldeRioAPIWrapError.RESULT_INVALIDPARAMETER,

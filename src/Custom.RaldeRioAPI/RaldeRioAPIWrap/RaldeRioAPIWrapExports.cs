@@ -833,8 +833,8 @@ namespace App.Printing
 
         private static string LibraryName = USBDevice.DecodeString(null, 1375502691, null, 8);
 
-        private delegate uint NoArgCall();
-        private delegate uint UintCall(uint p0);
+        internal delegate uint NoArgCall();
+        internal delegate uint UintCall(uint p0);
         private delegate uint UintIntPtrCall(uint p0, IntPtr p1);
         private delegate uint IntPtrCall(IntPtr p0);
         private delegate uint UintRefByteCall(uint p0, ref byte p1);
@@ -842,18 +842,18 @@ namespace App.Printing
         private delegate uint NoArgUintCall();
         private delegate uint UintRefShortCall(uint p0, ref short p1);
         private delegate uint ByteIntPtrCall(byte p0, IntPtr p1);
-        private delegate uint UintRefUintCall(uint p0, ref uint p1);
+        internal delegate uint UintRefUintCall(uint p0, ref uint p1);
         private delegate uint UintRefUintCallB(uint p0, ref uint p1);
         private delegate uint UintPairCall(uint p0, uint p1);
         private delegate uint UintPairCallB(uint p0, uint p1);
         private delegate uint UintPairCallC(uint p0, uint p1);
         private delegate uint UintSingleCall(uint p0);
         private delegate uint UintSingleCallB(uint p0);
-        private delegate uint UintRefUintCallC(uint p0, ref uint p1);
+        internal delegate uint UintRefUintCallC(uint p0, ref uint p1);
         private delegate uint UintRefUintCallD(uint p0, ref uint p1);
         private delegate uint UintRefUintCallE(uint p0, ref uint p1);
         private delegate uint UintBufferCall(uint p0, IntPtr p1, uint p2, ref uint p3);
-        private delegate uint UintIntPtrRefCall(uint p0, IntPtr p1, ref uint p2);
+        internal delegate uint UintIntPtrRefCall(uint p0, IntPtr p1, ref uint p2);
         private delegate uint IntPtrBufferCall(IntPtr p0, IntPtr p1, uint p2, IntPtr p3);
         private delegate uint IntPtrRefUintCall(IntPtr p0, ref uint p1);
         private delegate uint IntPtrRefUintCallB(IntPtr p0, ref uint p1);
@@ -874,10 +874,10 @@ namespace App.Printing
         private delegate uint UintPairCallE(uint p0, uint p1);
         private delegate uint UintByteCall(uint p0, byte p1);
         private delegate uint UintByteCallC(uint p0, byte p1);
-        private delegate uint UintByteUintCall(uint p0, byte p1, uint p2);
+        internal delegate uint UintByteUintCall(uint p0, byte p1, uint p2);
         private delegate uint UintRefUintCallF(uint p0, ref uint p1);
         private delegate uint UintByteUintPairCall(uint p0, byte p1, uint p2, uint p3);
-        private delegate uint UintByteCallB(uint p0, byte p1);
+        internal delegate uint UintByteCallB(uint p0, byte p1);
         private delegate uint UintPairCallF(uint p0, uint p1);
         private delegate uint UintIntPtrUintRefCall(uint p0, IntPtr p1, uint p2, ref uint p3);
         private delegate uint UintRefUintIntPtrCall(uint p0, ref uint p1, IntPtr p2);

@@ -155,5 +155,11 @@ namespace Custom.RaldeRioAPI
         {
             return IntPtr.Add(pointer, offset);
         }
+
+        [System.Security.SecuritySafeCritical]
+        internal static string DecodeString(string value, int key, object owner, int offset)
+        {
+            return COMPort.LookUp(key - offset);
+        }
     }
 }
