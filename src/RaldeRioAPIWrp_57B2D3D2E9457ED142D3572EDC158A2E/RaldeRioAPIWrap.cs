@@ -236,6 +236,13 @@ namespace Custom.RaldeRioAPI
         /// This exception is raised in case of problems within the internal try/catch blocks</exception>
         public object GetVariable(RaldeRioDevice device, string var)
         {
+            #region Local variables
+
+            uint dwErrorCode;              // error code
+            object objVariable = null;     // value of the variable
+
+            #endregion
+
             Logger.Write(Logger.GetLogger(), Logger.Functions, "Enter");
 
             if (m_bInitialized == false)
@@ -244,9 +251,20 @@ namespace Custom.RaldeRioAPI
                     RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_LIBRARY_NOTINIZIALIZED);
             }
 
+            Logger.Write(Logger.GetLogger(), Logger.Info, "" + var);
+
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.ReadObjectValue(
+                    device == null ? 0 : device.DeviceId, var, ref objVariable)))
+            {
+                // API function returned an error value:
+                throw new RaldeRioAPIWrapException(dwErrorCode);
+            }
+
+            Logger.Write(Logger.GetLogger(), Logger.Info, var + " = " + objVariable);
+
             Logger.Write(Logger.GetLogger(), Logger.Functions, "Exit");
 
-            return null; 
+            return objVariable; 
          }
 
         /// <summary>
@@ -260,12 +278,26 @@ namespace Custom.RaldeRioAPI
         /// This exception is raised in case of problems within the internal try/catch blocks</exception>
         public void SetVariable(object device, string var, object value)
         {
+            #region Local variables
+
+            uint dwErrorCode;    // error code
+
+            #endregion
+
             Logger.Write(Logger.GetLogger(), Logger.Functions, "Enter");
 
             if (m_bInitialized == false)
             {
                 throw new RaldeRioAPIWrapException(
                     RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_LIBRARY_NOTINIZIALIZED);
+            }
+
+            Logger.Write(Logger.GetLogger(), Logger.Info, var + " = " + value);
+
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.ReadObjectValueB(0, var, value)))
+            {
+                // API function returned an error value:
+                throw new RaldeRioAPIWrapException(dwErrorCode);
             }
 
             Logger.Write(Logger.GetLogger(), Logger.Functions, "Exit");
