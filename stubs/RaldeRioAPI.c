@@ -23,14 +23,14 @@
 
 enum {
     RESULT_OK = 0, RESULT_UNSUPPORTEDFUNCTION = 2, RESULT_INVALIDPARAMETER = 3, RESULT_NULLPOINTER = 5,
-    RESULT_NOTINIZIALIZED = 6, RESULT_INVALIDDEVICEID = 7, RESULT_BARCODEUNSUPPORTEDERROR = 12,
+    RESULT_NOTINIZIALIZED = 6, RESULT_INVALIDDEVICEID = 7, RESULT_WRITEERROR = 9, RESULT_BARCODEUNSUPPORTEDERROR = 12,
     RESULT_BARCODEWIDTHERROR = 13, RESULT_DEVICEALREADYOPENERROR = 14, RESULT_PRINTERNOTEXISTERROR = 15,
     RESULT_OPENFILEERROR = 17
 };
 
 /* The kinds are the wrapper's CommunicationPortType values. */
 enum { KIND_USB = 0x01, KIND_COM = 0x02, KIND_ETH = 0x03, KIND_PRINTER = 0xFF };
-enum { LINES, CUTS, FEEDS, EJECTS, PRESENTS, DRAWERS, BARCODES, IMAGES, COUNTERS };
+enum { NONE = -1, LINES, CUTS, FEEDS, EJECTS, PRESENTS, DRAWERS, BARCODES, IMAGES, COUNTERS };
 
 #define API_VERSION 0x0101u
 #define LAST_BARCODE_TYPE 0x0A
@@ -177,12 +177,14 @@ static FILE *output(Printer *p)
     return fopen(path, "ab");
 }
 
-/* Appends one bracketed line; a text line left open by a text without line feed is ended first. */
-static void action(Printer *p, const char *format, ...)
+/* Appends one bracketed line and counts it (counter NONE: not counted); a text line left open
+ * by a text without line feed is ended first. */
+static uint32_t action(Printer *p, int counter, const char *format, ...)
 {
     va_list args;
     FILE *file = output(p);
-    if (!file) return;
+    if (!file) return answer(RESULT_WRITEERROR);
+    if (counter != NONE) p->counters[counter]++;
     if (p->line_open) fputc('\n', file);
     p->line_open = 0;
     fputc('[', file);
@@ -191,6 +193,7 @@ static void action(Printer *p, const char *format, ...)
     va_end(args);
     fputs("]\n", file);
     fclose(file);
+    return answer(RESULT_OK);
 }
 
 #define LIBRARY() do { if (!g_initialized) return answer(RESULT_NOTINIZIALIZED); } while (0)
@@ -206,17 +209,27 @@ static uint32_t open_device(Printer *p, uint32_t *handle)
     return answer(RESULT_OK);
 }
 
-static Printer *find(int kind, const char *address, unsigned number, const char *id)
+/* text: the installed name, ETH ip, COM port, or USB serial (empty: any); number: ETH port or USB VID << 16 | PID */
+static Printer *find(int kind, const char *text, unsigned number)
 {
     for (int i = 0; i < g_count; i++) {
         Printer *p = &g_printers[i];
         if (p->kind != kind) continue;
-        if (kind == KIND_USB && p->vid == (number >> 16) && p->pid == (number & 0xFFFF) && (!*id || !strcmp(id, p->id)))
+        if (kind == KIND_USB && p->vid == (number >> 16) && p->pid == (number & 0xFFFF) && (!*text || !strcmp(text, p->id)))
             return p;
-        if (kind == KIND_ETH && !strcmp(address, p->address) && number == p->ip_port) return p;
-        if ((kind == KIND_COM || kind == KIND_PRINTER) && !strcmp(address, p->address)) return p;
+        if (kind == KIND_ETH && !strcmp(text, p->address) && number == p->ip_port) return p;
+        if ((kind == KIND_COM || kind == KIND_PRINTER) && !strcmp(text, p->address)) return p;
     }
     return NULL;
+}
+
+static uint32_t open_found(int kind, const uint16_t *text, unsigned number, uint32_t *handle)
+{
+    char utf8[1024];
+    LIBRARY();
+    POINTER(text);
+    to_utf8(text, utf8, sizeof utf8);
+    return open_device(find(kind, utf8, number), handle);
 }
 
 /* Two-call lists: a NULL list gives the count, then the same call fills count records. */
@@ -326,10 +339,11 @@ uint32_t RaldeRioBinFileToPrintSpooler(const uint16_t *printer, const uint16_t *
     POINTER(printer); POINTER(file_path);
     to_utf8(printer, name, sizeof name);
     to_utf8(file_path, path, sizeof path);
-    Printer *p = find(KIND_PRINTER, name, 0, "");
+    Printer *p = find(KIND_PRINTER, name, 0);
     if (!p) return answer(RESULT_PRINTERNOTEXISTERROR);
-    FILE *in = fopen(path, "rb"), *out = in ? output(p) : NULL;
-    if (!out) { if (in) fclose(in); return answer(RESULT_OPENFILEERROR); }
+    FILE *in = fopen(path, "rb"), *out;
+    if (!in) return answer(RESULT_OPENFILEERROR);
+    if (!(out = output(p))) { fclose(in); return answer(RESULT_WRITEERROR); }
     while ((n = fread(buffer, 1, sizeof buffer, in)) > 0) {
         fwrite(buffer, 1, n, out);
         p->line_open = buffer[n - 1] != '\n';
@@ -348,11 +362,7 @@ uint32_t RaldeRioEnumInstalledPrinters(PrinterRecord *records, uint32_t *count)
 
 uint32_t RaldeRioOpenInstalledPrinter(const uint16_t *name, uint32_t *handle)
 {
-    char text[1024];
-    LIBRARY();
-    POINTER(name);
-    to_utf8(name, text, sizeof text);
-    return open_device(find(KIND_PRINTER, text, 0, ""), handle);
+    return open_found(KIND_PRINTER, name, 0, handle);
 }
 
 uint32_t RaldeRioEnumUSBDevices(UsbDevice *records, uint32_t *count)
@@ -362,11 +372,9 @@ uint32_t RaldeRioEnumUSBDevices(UsbDevice *records, uint32_t *count)
 
 uint32_t RaldeRioOpenPrinterUSB(const UsbDevice *device, uint32_t *handle)
 {
-    char serial[1024];
     LIBRARY();
     POINTER(device);
-    to_utf8(device->serial, serial, sizeof serial);
-    return open_device(find(KIND_USB, "", (unsigned)(uint16_t)device->vid << 16 | (uint16_t)device->pid, serial), handle);
+    return open_found(KIND_USB, device->serial, (unsigned)(uint16_t)device->vid << 16 | (uint16_t)device->pid, handle);
 }
 
 uint32_t RaldeRioEnumETHDevices(EthDevice *records, uint32_t *count, uint32_t timeout)
@@ -377,11 +385,7 @@ uint32_t RaldeRioEnumETHDevices(EthDevice *records, uint32_t *count, uint32_t ti
 
 uint32_t RaldeRioOpenPrinterETH(const uint16_t *ip, uint32_t port, uint32_t *handle)
 {
-    char text[1024];
-    LIBRARY();
-    POINTER(ip);
-    to_utf8(ip, text, sizeof text);
-    return open_device(find(KIND_ETH, text, port, ""), handle);
+    return open_found(KIND_ETH, ip, port, handle);
 }
 
 uint32_t RaldeRioOpenPrinterETHDevice(const EthDevice *device, uint32_t *handle)
@@ -398,11 +402,7 @@ uint32_t RaldeRioEnumCOMPorts(ComSettings *records, uint32_t *count)
 
 uint32_t RaldeRioOpenPrinterCOM(const uint16_t *port, uint32_t *handle)
 {
-    char text[1024];
-    LIBRARY();
-    POINTER(port);
-    to_utf8(port, text, sizeof text);
-    return open_device(find(KIND_COM, text, 0, ""), handle);
+    return open_found(KIND_COM, port, 0, handle);
 }
 
 uint32_t RaldeRioOpenPrinterCOMPort(const ComSettings *settings, uint32_t *handle)
@@ -517,11 +517,10 @@ static uint32_t print_text(uint32_t device, const uint16_t *text, uint32_t line_
     POINTER(text);
     to_utf8(text, utf8, sizeof utf8);
     FILE *file = output(p);
-    if (file) {
-        fputs(utf8, file);
-        if (line_feed) fputc('\n', file);
-        fclose(file);
-    }
+    if (!file) return answer(RESULT_WRITEERROR);
+    fputs(utf8, file);
+    if (line_feed) fputc('\n', file);
+    fclose(file);
     p->line_open = !line_feed;
     p->counters[LINES]++;
     return answer(RESULT_OK);
@@ -549,11 +548,9 @@ uint32_t RaldeRioPrintImageFromPath(uint32_t device, const uint16_t *image_path,
     fseek(image, 0, SEEK_END);
     long size = ftell(image);
     fclose(image);
-    action(p, "IMAGE %s bytes=%ld align=%u scale=%u offset=%u,%u grmode=%u threshold=%u roll=%u topmargin=%u",
+    return action(p, IMAGES, "IMAGE %s bytes=%ld align=%u scale=%u offset=%u,%u grmode=%u threshold=%u roll=%u topmargin=%u",
            path, size, settings->align, settings->scale, settings->offset_x, settings->offset_y,
            p->gr_mode, p->threshold, p->roll_mode, p->top_margin);
-    p->counters[IMAGES]++;
-    return answer(RESULT_OK);
 }
 
 uint32_t RaldeRioPrintBarcode(uint32_t device, const uint16_t *text, const BarcodeSettings *settings)
@@ -564,84 +561,67 @@ uint32_t RaldeRioPrintBarcode(uint32_t device, const uint16_t *text, const Barco
     if (settings->type > LAST_BARCODE_TYPE) return answer(RESULT_BARCODEUNSUPPORTEDERROR);
     if (settings->width == 0 || settings->width > p->print_width) return answer(RESULT_BARCODEWIDTHERROR);
     to_utf8(text, data, sizeof data);
-    action(p, "BARCODE type=%u %s width=%u height=%u rotation=%u align=%u hri=%u", settings->type, data,
+    return action(p, BARCODES, "BARCODE type=%u %s width=%u height=%u rotation=%u align=%u hri=%u", settings->type, data,
            settings->width, settings->height, settings->rotation, settings->align, settings->hri);
-    p->counters[BARCODES]++;
-    return answer(RESULT_OK);
 }
 
 uint32_t RaldeRioFeed(uint32_t device, uint32_t lines)
 {
     DEVICE(device);
-    action(p, "FEED %u", lines);
-    p->counters[FEEDS]++;
-    return answer(RESULT_OK);
+    return action(p, FEEDS, "FEED %u", lines);
 }
 
 uint32_t RaldeRioCut(uint32_t device, uint8_t type)
 {
     DEVICE(device);
     if (type > 1) return answer(RESULT_INVALIDPARAMETER);
-    action(p, "CUT %s", type ? "PARTIAL" : "TOTAL");
-    p->counters[CUTS]++;
-    return answer(RESULT_OK);
+    return action(p, CUTS, "CUT %s", type ? "PARTIAL" : "TOTAL");
 }
 
 uint32_t RaldeRioEjectWithTimeout(uint32_t device, uint8_t type, uint32_t timeout)
 {
     DEVICE(device);
     if (type > 1) return answer(RESULT_INVALIDPARAMETER);
-    action(p, "%s timeout=%u", type ? "RETRACT" : "EJECT", timeout);
-    p->counters[EJECTS]++;
-    return answer(RESULT_OK);
+    return action(p, EJECTS, "%s timeout=%u", type ? "RETRACT" : "EJECT", timeout);
 }
 
 uint32_t RaldeRioEject(uint32_t device, uint8_t type)
 {
     DEVICE(device);
     if (type > 1) return answer(RESULT_INVALIDPARAMETER);
-    action(p, "%s", type ? "RETRACT" : "EJECT");
-    p->counters[EJECTS]++;
-    return answer(RESULT_OK);
+    return action(p, EJECTS, "%s", type ? "RETRACT" : "EJECT");
 }
 
 uint32_t RaldeRioPresent(uint32_t device, uint32_t millimetres)
 {
     DEVICE(device);
-    action(p, "PRESENT %u mm", millimetres);
-    p->counters[PRESENTS]++;
-    return answer(RESULT_OK);
+    return action(p, PRESENTS, "PRESENT %u mm", millimetres);
 }
 
 uint32_t RaldeRioAlign(uint32_t device, uint8_t type)
 {
     DEVICE(device);
     if (type > 1) return answer(RESULT_INVALIDPARAMETER);
-    action(p, "ALIGN %s", type ? "CUT" : "PRINT");
-    return answer(RESULT_OK);
+    return action(p, NONE, "ALIGN %s", type ? "CUT" : "PRINT");
 }
 
 uint32_t RaldeRioOpenCashDrawer(uint32_t device, uint8_t drawer, uint32_t time_on, uint32_t time_off)
 {
     DEVICE(device);
     if (drawer > 1) return answer(RESULT_INVALIDPARAMETER);
-    action(p, "CASH DRAWER %u on=%u off=%u", drawer + 1u, time_on, time_off);
-    p->counters[DRAWERS]++;
-    return answer(RESULT_OK);
+    return action(p, DRAWERS, "CASH DRAWER %u on=%u off=%u", drawer + 1u, time_on, time_off);
 }
 
 uint32_t RaldeRioClearReadBuffer(uint32_t device)
 {
     DEVICE(device);
-    action(p, "CLEAR READ BUFFER");
-    return answer(RESULT_OK);
+    return action(p, NONE, "CLEAR READ BUFFER");
 }
 
 uint32_t RaldeRioClearWriteBuffer(uint32_t device)
 {
     DEVICE(device);
-    action(p, "CLEAR WRITE BUFFER");
-    return answer(RESULT_OK);
+    return action(p, NONE, "CLEAR WRITE BUFFER");
 }
 
 /* ---- exports the wrapper binds but no public call uses ---- */
