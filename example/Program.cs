@@ -13,9 +13,10 @@ namespace Example
         private static int Main(string[] args)
         {
             string logFolder = Path.Combine(AppContext.BaseDirectory, "logs");
+            RaldeRioAPIWrap wrapper = null;
             try
             {
-                RaldeRioAPIWrap wrapper = new RaldeRioAPIWrap(RaldeRioAPIWrap.CcwLogVerbosity.CCW_LOG_FUNCTIONS, logFolder);
+                wrapper = new RaldeRioAPIWrap(RaldeRioAPIWrap.CcwLogVerbosity.CCW_LOG_FUNCTIONS, logFolder);
                 wrapper.InitLibrary();
                 Console.WriteLine("Wrapper version: " + wrapper.GetAPIVersion());
                 Console.WriteLine("Hardware library version: " + wrapper.GetAPIVersionHwLibrary());
@@ -32,16 +33,21 @@ namespace Example
                 if (args.Length >= 2)
                 {
                     RaldeRioDevice device = Open(wrapper, args[0].ToUpperInvariant(), args[1]);
-                    Console.WriteLine("Opened " + args[0] + " " + args[1] + ": model " + device.GetInfoDeviceModel()
-                        + ", firmware " + device.GetInfoFirmwareVersion() + ", ready " + device.PrinterIsReady());
-                    device.PrintText(args.Length > 2 ? args[2] : "Hello from RaldeRioAPI", true);
-                    device.Feed(3);
-                    device.Cut(RaldeRioDevice.CutType.CUT_TOTAL);
-                    Console.WriteLine("Status after printing:\n" + device.GetPrinterFullStatus());
-                    device.Terminate();
+                    try
+                    {
+                        Console.WriteLine("Opened " + args[0] + " " + args[1] + ": model " + device.GetInfoDeviceModel()
+                            + ", firmware " + device.GetInfoFirmwareVersion() + ", ready " + device.PrinterIsReady());
+                        device.PrintText(args.Length > 2 ? args[2] : "Hello from RaldeRioAPI", true);
+                        device.Feed(3);
+                        device.Cut(RaldeRioDevice.CutType.CUT_TOTAL);
+                        Console.WriteLine("Status after printing:\n" + device.GetPrinterFullStatus());
+                    }
+                    finally
+                    {
+                        device.Terminate();
+                    }
                 }
 
-                wrapper.DeInitLibrary();
                 Console.WriteLine("Log folder: " + logFolder);
                 return 0;
             }
@@ -49,6 +55,16 @@ namespace Example
             {
                 Console.Error.WriteLine("Error: " + ex.ErrorDescription);
                 return 1;
+            }
+            catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is OverflowException)
+            {
+                // a command line the example can't read: an address without its colon, a number that isn't one, an unknown kind
+                Console.Error.WriteLine("Error: " + ex.Message);
+                return 1;
+            }
+            finally
+            {
+                wrapper?.DeInitLibrary();
             }
         }
 
@@ -62,8 +78,11 @@ namespace Example
                 case "USB":
                     short vid = Convert.ToInt16(address.Substring(0, colon), 16);
                     short pid = Convert.ToInt16(address.Substring(colon + 1), 16);
-                    USBDevice usb = Array.Find(wrapper.EnumUSBDevices(), u => u.VID == vid && u.PID == pid);
-                    return wrapper.OpenPrinterUSB(usb ?? new USBDevice { PID = pid });
+                    // a USBDevice made here has the default vendor: only for that vendor may it stand for one not listed
+                    USBDevice usb = Array.Find(wrapper.EnumUSBDevices(), u => u.VID == vid && u.PID == pid) ?? new USBDevice { PID = pid };
+                    if (usb.VID != vid)
+                        throw new ArgumentException("No USB printer " + address + " found");
+                    return wrapper.OpenPrinterUSB(usb);
                 case "ETH":
                     return colon < 0 ? wrapper.OpenPrinterETH(address) :
                         wrapper.OpenPrinterETH(address.Substring(0, colon), uint.Parse(address.Substring(colon + 1)));
