@@ -119,7 +119,11 @@ namespace Custom.RaldeRioAPI
             }
 
             objVariable = dwLibraryVersion;
-            m_ccw.ReadObjectValue(0, "API_VERSION", ref objVariable);
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.ReadObjectValue(0, "API_VERSION", ref objVariable)))
+            {
+                // API function returned an error value:
+                throw new RaldeRioAPIWrapException(dwErrorCode);
+            }
             dwLibraryVersion = (uint)objVariable;
 
             Logger.Write(Logger.GetLogger(), Logger.Info, "Hardware library version: " + dwLibraryVersion.ToString());
