@@ -149,7 +149,10 @@ namespace App.Printing
                 subKeys = k.GetSubKeyNames();
                 for (int i = 0; i < subKeys.Length; i++)
                 {
-                    name = k.OpenSubKey(subKeys[i]).Name;
+                    using (RegistryKey subKey = k.OpenSubKey(subKeys[i]))
+                    {
+                        name = subKey.Name;
+                    }
 
                     //Skip the parent key path and the separator that follows it
                     stringLeft = name.IndexOf(keyPath) + keyPath.Length + 1;
@@ -158,9 +161,12 @@ namespace App.Printing
                     name = name.Substring(stringLeft);
                     entryNames.Add(name);
                 }
-                k.Close();
             }
             catch (Exception) { }
+            finally
+            {
+                k?.Close();
+            }
 
             return entryNames.ToArray();
         }
@@ -191,7 +197,10 @@ namespace App.Printing
                 throw new InvalidOperationException(COMPort.ႥႤ.Ⴓ(1269567085, 4, typeof(ႰႤ), 11));
             }
 
-            return k != null && k.GetValue(valueName) != null;
+            using (k)
+            {
+                return k != null && k.GetValue(valueName) != null;
+            }
         }
         #endregion private static methods
     }
