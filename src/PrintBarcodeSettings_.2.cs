@@ -15,7 +15,7 @@ namespace App.Printing
         public static string GetDescription(this Enum value)
         {
             DescriptionAttribute[] attributes = (DescriptionAttribute[])value.GetType().GetField(value.ToString())
-                .GetCustomAttributes(typeof(DescriptionAttribute), false);
+                ?.GetCustomAttributes(typeof(DescriptionAttribute), false) ?? new DescriptionAttribute[0];
             if (attributes.Length == 0)
             {
                 return value.ToString();
