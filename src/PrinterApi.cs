@@ -8,131 +8,131 @@ namespace App.Printing
 {
     internal sealed class PrinterApi
     {
-        private static ByteIntPtrCall logLevelCall;
-        private static NoArgCall versionCall;
-        private static UintCall lastErrorCall;
-        private static NoArgUintCall statusCall;
-        private static IntPtrCall deviceNameCall;
-        private static UintRefShortCall shortValueCall;
-        private static UintIntPtrCall stringValueCall;
-        private static UintIntPtrCallB stringValueCallB;
+        private static ByteIntPtrCall initLibraryCall;
+        private static NoArgCall deInitLibraryCall;
+        private static UintCall closeDeviceCall;
+        private static NoArgUintCall lastErrorCall;
+        private static IntPtrCall apiVersionCall;
+        private static UintRefShortCall productIdCall;
+        private static UintIntPtrCall firmwareVersionCall;
+        private static UintIntPtrCallB deviceModelCall;
         private static UintRefByteCall portTypeCall;
-        private static UintRefUintCall boolFlagCall;
-        private static UintRefUintCallE uintValueCall;
-        private static UintRefUintCallB uintValueCallB;
-        private static UintPairCall setUintCall;
-        private static UintRefUintCallC uintValueCallC;
-        private static UintPairCallC setUintCallB;
-        private static UintRefUintCallD uintValueCallD;
-        private static UintPairCallB setUintCallC;
-        private static UintSingleCallB uintByIndexCall;
-        private static UintSingleCall byteByIndexCall;
+        private static UintRefUintCall printAvailableCall;
+        private static UintRefUintCallE printerResolutionCall;
+        private static UintRefUintCallB getPrintWidthCall;
+        private static UintPairCall setPrintWidthCall;
+        private static UintRefUintCallC getReadTimeoutCall;
+        private static UintPairCallC setReadTimeoutCall;
+        private static UintRefUintCallD getWriteTimeoutCall;
+        private static UintPairCallB setWriteTimeoutCall;
+        private static UintSingleCallB clearReadBufferCall;
+        private static UintSingleCall clearWriteBufferCall;
         private static UintBufferCall readBufferCall;
         private static UintIntPtrUintRefCall writeBufferCall;
-        private static UintPairCallE setUintCallD;
+        private static UintPairCallE feedCall;
         private static UintByteCall cutCall;
         private static UintByteCallB ejectCall;
         private static UintByteUintCall ejectWithTimeCall;
-        private static UintPairCallF setUintCallE;
+        private static UintPairCallF presentCall;
         private static UintByteCallC alignCall;
         private static UintByteUintPairCall cashDrawerCall;
-        private static UintRefUintCallF boolFlagCallB;
-        private static UintRefUintIntPtrCall structValueCall;
-        private static UintIntPtrUintCall stringFlagCall;
-        private static UintIntPtrPairUintCall structStringCall;
+        private static UintRefUintCallF printerIsReadyCall;
+        private static UintRefUintIntPtrCall fullStatusCall;
+        private static UintIntPtrUintCall printTextCall;
+        private static UintIntPtrPairUintCall printTextWithFontCall;
         private static UintPairCallD setBoolCall;
         private static UintByteByteCall imageModeCall;
-        private static UintPairCallG setBoolCallB;
-        private static UintPairCallH setUintCallF;
-        private static UintRefUintCallG uintValueCallE;
-        private static UintIntPtrPairCallB structPointerCall;
+        private static UintPairCallG pageModeToRollCall;
+        private static UintPairCallH setTopMarginCall;
+        private static UintRefUintCallG getTopMarginCall;
+        private static UintIntPtrPairCallB printImageFromPathCall;
         private static UintByteIntPtrCall rawImageCall;
-        private static UintIntPtrPairCall2 structTextCall;
-        private static UintIntPtrUintIntPtrCall structBytesCall;
+        private static UintIntPtrPairCall2 printBarcodeCall;
+        private static UintIntPtrUintIntPtrCall printBarcodeBytesCall;
         private static UintIntPtrPairCallC reservedCall;
-        private static UintIntPtrRefUintCall readObjectCall;
+        private static UintIntPtrRefUintCall getVariableCall;
         private static UintIntPtrPairCall reservedCallB;
-        private static UintIntPtrRefCall readObjectCallB;
+        private static UintIntPtrRefCall setVariableCall;
         private static IntPtrBufferCall sendDataCall;
         private static IntPtrTripleCall sendTextCall;
-        private static IntPtrRefUintCallB enumerateDevicesCall;
-        private static IntPtrRefUintCallD textValueCall;
-        private static IntPtrRefUintCall enumerateStructsCall;
-        private static ShortPairCall shortValuesCall;
-        private static IntPtrRefUintCallC structValueWriteCall;
-        private static IntPtrRefUintUintCall enumerateEntriesCall;
-        private static IntPtrUintRefCall textUintCall;
-        private static IntPtrRefUintCall2 entryCall;
-        private static IntPtrRefUintCall3 enumerateItemsCall;
-        private static IntPtrRefUintCall5 textUintCallB;
-        private static IntPtrRefUintCall4 itemCall;
+        private static IntPtrRefUintCallB enumInstalledPrintersCall;
+        private static IntPtrRefUintCallD openInstalledPrinterCall;
+        private static IntPtrRefUintCall enumUsbDevicesCall;
+        private static ShortPairCall openUsbByIdCall;
+        private static IntPtrRefUintCallC openUsbCall;
+        private static IntPtrRefUintUintCall enumEthDevicesCall;
+        private static IntPtrUintRefCall openEthCall;
+        private static IntPtrRefUintCall2 openEthDeviceCall;
+        private static IntPtrRefUintCall3 enumComPortsCall;
+        private static IntPtrRefUintCall5 openComCall;
+        private static IntPtrRefUintCall4 openComPortCall;
 
         [DllImport("kernel32.dll", EntryPoint = "RtlZeroMemory")]
         private static extern void ZeroMemory(IntPtr destination, int length);
 
         internal PrinterApi()
         {
-            logLevelCall = (ByteIntPtrCall)NativeMethods.GetDelegate<ByteIntPtrCall>(LibraryName, COMPort.DecodeString(typeof(UintIntPtrPairCall2), 1215258911, null, 8));
-            versionCall = (NoArgCall)NativeMethods.GetDelegate<NoArgCall>(LibraryName, COMPort.Decoder.DecodeString(1269567327, 5, typeof(DeviceInterop.FontSettingsData), 1));
-            lastErrorCall = (UintCall)NativeMethods.GetDelegate<UintCall>(LibraryName, RaldeRioDevice.DecodeString(59167283, 25, 8, 0));
-            statusCall = (NoArgUintCall)NativeMethods.GetDelegate<NoArgUintCall>(LibraryName, COMPort.DecodeString(1394000901, 4, null, 20));
-            deviceNameCall = (IntPtrCall)NativeMethods.GetDelegate<IntPtrCall>(LibraryName, USBDevice.DecodeString(null, 1375503057, null, 4));
-            shortValueCall = (UintRefShortCall)NativeMethods.GetDelegate<UintRefShortCall>(LibraryName, COMPort.Decoder.DecodeString(typeof(UintBufferCall), 5, 367721072));
-            stringValueCall = (UintIntPtrCall)NativeMethods.GetDelegate<UintIntPtrCall>(LibraryName, COMPort.DecodeString(typeof(InteropConstants), 1215258969, null, 1));
-            stringValueCallB = (UintIntPtrCallB)NativeMethods.GetDelegate<UintIntPtrCallB>(LibraryName, COMPort.Decoder.DecodeString(1269567274, 0, typeof(DeviceInterop.BarcodeSettingsData), 0));
+            initLibraryCall = (ByteIntPtrCall)NativeMethods.GetDelegate<ByteIntPtrCall>(LibraryName, COMPort.DecodeString(typeof(UintIntPtrPairCall2), 1215258911, null, 8));
+            deInitLibraryCall = (NoArgCall)NativeMethods.GetDelegate<NoArgCall>(LibraryName, COMPort.Decoder.DecodeString(1269567327, 5, typeof(DeviceInterop.FontSettingsData), 1));
+            closeDeviceCall = (UintCall)NativeMethods.GetDelegate<UintCall>(LibraryName, RaldeRioDevice.DecodeString(59167283, 25, 8, 0));
+            lastErrorCall = (NoArgUintCall)NativeMethods.GetDelegate<NoArgUintCall>(LibraryName, COMPort.DecodeString(1394000901, 4, null, 20));
+            apiVersionCall = (IntPtrCall)NativeMethods.GetDelegate<IntPtrCall>(LibraryName, USBDevice.DecodeString(null, 1375503057, null, 4));
+            productIdCall = (UintRefShortCall)NativeMethods.GetDelegate<UintRefShortCall>(LibraryName, COMPort.Decoder.DecodeString(typeof(UintBufferCall), 5, 367721072));
+            firmwareVersionCall = (UintIntPtrCall)NativeMethods.GetDelegate<UintIntPtrCall>(LibraryName, COMPort.DecodeString(typeof(InteropConstants), 1215258969, null, 1));
+            deviceModelCall = (UintIntPtrCallB)NativeMethods.GetDelegate<UintIntPtrCallB>(LibraryName, COMPort.Decoder.DecodeString(1269567274, 0, typeof(DeviceInterop.BarcodeSettingsData), 0));
             portTypeCall = (UintRefByteCall)NativeMethods.GetDelegate<UintRefByteCall>(LibraryName, RaldeRioDevice.DecodeString(59167337, 26, 3, 19));
-            boolFlagCall = (UintRefUintCall)NativeMethods.GetDelegate<UintRefUintCall>(LibraryName, COMPort.DecodeString(1394000918, 5, null, 24));
-            uintValueCall = (UintRefUintCallE)NativeMethods.GetDelegate<UintRefUintCallE>(LibraryName, USBDevice.DecodeString(null, 1375503043, null, 6));
-            uintValueCallB = (UintRefUintCallB)NativeMethods.GetDelegate<UintRefUintCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(NamedPrinterSettings), 2, 367721348));
-            setUintCall = (UintPairCall)NativeMethods.GetDelegate<UintPairCall>(LibraryName, COMPort.DecodeString(typeof(IntPtrRefUintCall), 1215259003, null, 8));
-            uintValueCallC = (UintRefUintCallC)NativeMethods.GetDelegate<UintRefUintCallC>(LibraryName, COMPort.Decoder.DecodeString(1269567282, 7, typeof(UintRefUintCallG), 0));
-            setUintCallB = (UintPairCallC)NativeMethods.GetDelegate<UintPairCallC>(LibraryName, RaldeRioDevice.DecodeString(59167382, 15, 0, 25));
-            uintValueCallD = (UintRefUintCallD)NativeMethods.GetDelegate<UintRefUintCallD>(LibraryName, COMPort.DecodeString(1394001888, 8, null, 15));
-            setUintCallC = (UintPairCallB)NativeMethods.GetDelegate<UintPairCallB>(LibraryName, USBDevice.DecodeString(null, 1375502993, null, 8));
-            uintByIndexCall = (UintSingleCallB)NativeMethods.GetDelegate<UintSingleCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(DeviceInterop.UsbDeviceData), 4, 367721388));
-            byteByIndexCall = (UintSingleCall)NativeMethods.GetDelegate<UintSingleCall>(LibraryName, COMPort.DecodeString(typeof(DeviceInterop.RecordData), 1215259010, null, 6));
+            printAvailableCall = (UintRefUintCall)NativeMethods.GetDelegate<UintRefUintCall>(LibraryName, COMPort.DecodeString(1394000918, 5, null, 24));
+            printerResolutionCall = (UintRefUintCallE)NativeMethods.GetDelegate<UintRefUintCallE>(LibraryName, USBDevice.DecodeString(null, 1375503043, null, 6));
+            getPrintWidthCall = (UintRefUintCallB)NativeMethods.GetDelegate<UintRefUintCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(NamedPrinterSettings), 2, 367721348));
+            setPrintWidthCall = (UintPairCall)NativeMethods.GetDelegate<UintPairCall>(LibraryName, COMPort.DecodeString(typeof(IntPtrRefUintCall), 1215259003, null, 8));
+            getReadTimeoutCall = (UintRefUintCallC)NativeMethods.GetDelegate<UintRefUintCallC>(LibraryName, COMPort.Decoder.DecodeString(1269567282, 7, typeof(UintRefUintCallG), 0));
+            setReadTimeoutCall = (UintPairCallC)NativeMethods.GetDelegate<UintPairCallC>(LibraryName, RaldeRioDevice.DecodeString(59167382, 15, 0, 25));
+            getWriteTimeoutCall = (UintRefUintCallD)NativeMethods.GetDelegate<UintRefUintCallD>(LibraryName, COMPort.DecodeString(1394001888, 8, null, 15));
+            setWriteTimeoutCall = (UintPairCallB)NativeMethods.GetDelegate<UintPairCallB>(LibraryName, USBDevice.DecodeString(null, 1375502993, null, 8));
+            clearReadBufferCall = (UintSingleCallB)NativeMethods.GetDelegate<UintSingleCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(DeviceInterop.UsbDeviceData), 4, 367721388));
+            clearWriteBufferCall = (UintSingleCall)NativeMethods.GetDelegate<UintSingleCall>(LibraryName, COMPort.DecodeString(typeof(DeviceInterop.RecordData), 1215259010, null, 6));
             readBufferCall = (UintBufferCall)NativeMethods.GetDelegate<UintBufferCall>(LibraryName, COMPort.Decoder.DecodeString(1269567445, 5, typeof(USBDevice.UsbInterfaceType), 11));
             writeBufferCall = (UintIntPtrUintRefCall)NativeMethods.GetDelegate<UintIntPtrUintRefCall>(LibraryName, RaldeRioDevice.DecodeString(59167400, 5, 5, 28));
-            setUintCallD = (UintPairCallE)NativeMethods.GetDelegate<UintPairCallE>(LibraryName, COMPort.DecodeString(1394001872, 0, null, 17));
+            feedCall = (UintPairCallE)NativeMethods.GetDelegate<UintPairCallE>(LibraryName, COMPort.DecodeString(1394001872, 0, null, 17));
             cutCall = (UintByteCall)NativeMethods.GetDelegate<UintByteCall>(LibraryName, USBDevice.DecodeString(null, 1375503021, null, 7));
             ejectCall = (UintByteCallB)NativeMethods.GetDelegate<UintByteCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(PrintFontSettings.FontJustification), 1, 367721415));
             ejectWithTimeCall = (UintByteUintCall)NativeMethods.GetDelegate<UintByteUintCall>(LibraryName, COMPort.DecodeString(typeof(UintSingleCallB), 1215259032, null, 5));
-            setUintCallE = (UintPairCallF)NativeMethods.GetDelegate<UintPairCallF>(LibraryName, COMPort.Decoder.DecodeString(1269567405, 8, typeof(UintByteCall), 11));
+            presentCall = (UintPairCallF)NativeMethods.GetDelegate<UintPairCallF>(LibraryName, COMPort.Decoder.DecodeString(1269567405, 8, typeof(UintByteCall), 11));
             alignCall = (UintByteCallC)NativeMethods.GetDelegate<UintByteCallC>(LibraryName, RaldeRioDevice.DecodeString(59167450, 12, 7, 10));
             cashDrawerCall = (UintByteUintPairCall)NativeMethods.GetDelegate<UintByteUintPairCall>(LibraryName, COMPort.DecodeString(1394001873, 8, null, 7));
-            boolFlagCallB = (UintRefUintCallF)NativeMethods.GetDelegate<UintRefUintCallF>(LibraryName, USBDevice.DecodeString(null, 1375503009, null, 1));
-            structValueCall = (UintRefUintIntPtrCall)NativeMethods.GetDelegate<UintRefUintIntPtrCall>(LibraryName, COMPort.Decoder.DecodeString(typeof(IntPtrRefUintUintCall), 0, 367721422));
-            stringFlagCall = (UintIntPtrUintCall)NativeMethods.GetDelegate<UintIntPtrUintCall>(LibraryName, COMPort.DecodeString(typeof(ByteIntPtrCall), 1215259050, null, 4));
-            structStringCall = (UintIntPtrPairUintCall)NativeMethods.GetDelegate<UintIntPtrPairUintCall>(LibraryName, COMPort.Decoder.DecodeString(1269567370, 4, typeof(NoArgCall), 7));
+            printerIsReadyCall = (UintRefUintCallF)NativeMethods.GetDelegate<UintRefUintCallF>(LibraryName, USBDevice.DecodeString(null, 1375503009, null, 1));
+            fullStatusCall = (UintRefUintIntPtrCall)NativeMethods.GetDelegate<UintRefUintIntPtrCall>(LibraryName, COMPort.Decoder.DecodeString(typeof(IntPtrRefUintUintCall), 0, 367721422));
+            printTextCall = (UintIntPtrUintCall)NativeMethods.GetDelegate<UintIntPtrUintCall>(LibraryName, COMPort.DecodeString(typeof(ByteIntPtrCall), 1215259050, null, 4));
+            printTextWithFontCall = (UintIntPtrPairUintCall)NativeMethods.GetDelegate<UintIntPtrPairUintCall>(LibraryName, COMPort.Decoder.DecodeString(1269567370, 4, typeof(NoArgCall), 7));
             setBoolCall = (UintPairCallD)NativeMethods.GetDelegate<UintPairCallD>(LibraryName, RaldeRioDevice.DecodeString(59167485, 4, 0, 11));
             imageModeCall = (UintByteByteCall)NativeMethods.GetDelegate<UintByteByteCall>(LibraryName, COMPort.DecodeString(1394001838, 6, null, 5));
-            setBoolCallB = (UintPairCallG)NativeMethods.GetDelegate<UintPairCallG>(LibraryName, USBDevice.DecodeString(null, 1375502897, null, 0));
-            structPointerCall = (UintIntPtrPairCallB)NativeMethods.GetDelegate<UintIntPtrPairCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(COMPort.Com_Settings_FlowControl), 5, 367721258));
+            pageModeToRollCall = (UintPairCallG)NativeMethods.GetDelegate<UintPairCallG>(LibraryName, USBDevice.DecodeString(null, 1375502897, null, 0));
+            printImageFromPathCall = (UintIntPtrPairCallB)NativeMethods.GetDelegate<UintIntPtrPairCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(COMPort.Com_Settings_FlowControl), 5, 367721258));
             rawImageCall = (UintByteIntPtrCall)NativeMethods.GetDelegate<UintByteIntPtrCall>(LibraryName, COMPort.DecodeString(typeof(RaldeRioAPIWrapException), 1215259114, null, 1));
-            setUintCallF = (UintPairCallH)NativeMethods.GetDelegate<UintPairCallH>(LibraryName, COMPort.Decoder.DecodeString(1269566520, 7, typeof(EnumExtensions), 0));
-            uintValueCallE = (UintRefUintCallG)NativeMethods.GetDelegate<UintRefUintCallG>(LibraryName, RaldeRioDevice.DecodeString(59167010, 9, 8, 6));
-            structTextCall = (UintIntPtrPairCall2)NativeMethods.GetDelegate<UintIntPtrPairCall2>(LibraryName, COMPort.DecodeString(1394001766, 3, null, 5));
-            structBytesCall = (UintIntPtrUintIntPtrCall)NativeMethods.GetDelegate<UintIntPtrUintIntPtrCall>(LibraryName, USBDevice.DecodeString(null, 1375502882, null, 7));
+            setTopMarginCall = (UintPairCallH)NativeMethods.GetDelegate<UintPairCallH>(LibraryName, COMPort.Decoder.DecodeString(1269566520, 7, typeof(EnumExtensions), 0));
+            getTopMarginCall = (UintRefUintCallG)NativeMethods.GetDelegate<UintRefUintCallG>(LibraryName, RaldeRioDevice.DecodeString(59167010, 9, 8, 6));
+            printBarcodeCall = (UintIntPtrPairCall2)NativeMethods.GetDelegate<UintIntPtrPairCall2>(LibraryName, COMPort.DecodeString(1394001766, 3, null, 5));
+            printBarcodeBytesCall = (UintIntPtrUintIntPtrCall)NativeMethods.GetDelegate<UintIntPtrUintIntPtrCall>(LibraryName, USBDevice.DecodeString(null, 1375502882, null, 7));
             reservedCall = (UintIntPtrPairCallC)NativeMethods.GetDelegate<UintIntPtrPairCallC>(LibraryName, COMPort.Decoder.DecodeString(typeof(NamedPrinterSettings), 5, 367721308));
-            readObjectCall = (UintIntPtrRefUintCall)NativeMethods.GetDelegate<UintIntPtrRefUintCall>(LibraryName, COMPort.Decoder.DecodeString(typeof(RaldeRioAPIWrapException), 1, 367721304));
+            getVariableCall = (UintIntPtrRefUintCall)NativeMethods.GetDelegate<UintIntPtrRefUintCall>(LibraryName, COMPort.Decoder.DecodeString(typeof(RaldeRioAPIWrapException), 1, 367721304));
             reservedCallB = (UintIntPtrPairCall)NativeMethods.GetDelegate<UintIntPtrPairCall>(LibraryName, COMPort.Decoder.DecodeString(1269566475, 3, typeof(DeviceInterop.DocumentInfoData), 7));
-            readObjectCallB = (UintIntPtrRefCall)NativeMethods.GetDelegate<UintIntPtrRefCall>(LibraryName, COMPort.Decoder.DecodeString(1269566475, 3, typeof(USBDevice), 1));
+            setVariableCall = (UintIntPtrRefCall)NativeMethods.GetDelegate<UintIntPtrRefCall>(LibraryName, COMPort.Decoder.DecodeString(1269566475, 3, typeof(USBDevice), 1));
             sendDataCall = (IntPtrBufferCall)NativeMethods.GetDelegate<IntPtrBufferCall>(LibraryName, COMPort.DecodeString(1394001746, 0, null, 0));
             sendTextCall = (IntPtrTripleCall)NativeMethods.GetDelegate<IntPtrTripleCall>(LibraryName, USBDevice.DecodeString(null, 1375502795, null, 3));
-            enumerateDevicesCall = (IntPtrRefUintCallB)NativeMethods.GetDelegate<IntPtrRefUintCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(COMPort.Com_Settings_StopBits), 7, 367721336));
-            textValueCall = (IntPtrRefUintCallD)NativeMethods.GetDelegate<IntPtrRefUintCallD>(LibraryName, COMPort.DecodeString(typeof(COMPort), 1215259132, null, 7));
-            enumerateStructsCall = (IntPtrRefUintCall)NativeMethods.GetDelegate<IntPtrRefUintCall>(LibraryName, COMPort.Decoder.DecodeString(1269566494, 4, typeof(PrintImageSettings), 2));
-            shortValuesCall = (ShortPairCall)NativeMethods.GetDelegate<ShortPairCall>(LibraryName, RaldeRioDevice.DecodeString(59167052, 22, 8, 21));
-            structValueWriteCall = (IntPtrRefUintCallC)NativeMethods.GetDelegate<IntPtrRefUintCallC>(LibraryName, COMPort.DecodeString(1394001711, 5, null, 7));
-            enumerateEntriesCall = (IntPtrRefUintUintCall)NativeMethods.GetDelegate<IntPtrRefUintUintCall>(LibraryName, USBDevice.DecodeString(null, 1375502835, null, 3));
-            textUintCall = (IntPtrUintRefCall)NativeMethods.GetDelegate<IntPtrUintRefCall>(LibraryName, COMPort.Decoder.DecodeString(typeof(NoArgCall), 0, 367720599));
-            entryCall = (IntPtrRefUintCall2)NativeMethods.GetDelegate<IntPtrRefUintCall2>(LibraryName, COMPort.DecodeString(typeof(DeviceInterop.ComSettingsData), 1215259170, null, 1));
-            enumerateItemsCall = (IntPtrRefUintCall3)NativeMethods.GetDelegate<IntPtrRefUintCall3>(LibraryName, COMPort.Decoder.DecodeString(1269566704, 3, typeof(COMPort.Com_Settings_Baudrate), 15));
-            textUintCallB = (IntPtrRefUintCall5)NativeMethods.GetDelegate<IntPtrRefUintCall5>(LibraryName, RaldeRioDevice.DecodeString(59167078, 17, 5, 22));
-            itemCall = (IntPtrRefUintCall4)NativeMethods.GetDelegate<IntPtrRefUintCall4>(LibraryName, COMPort.DecodeString(1394001647, 7, null, 31));
+            enumInstalledPrintersCall = (IntPtrRefUintCallB)NativeMethods.GetDelegate<IntPtrRefUintCallB>(LibraryName, COMPort.Decoder.DecodeString(typeof(COMPort.Com_Settings_StopBits), 7, 367721336));
+            openInstalledPrinterCall = (IntPtrRefUintCallD)NativeMethods.GetDelegate<IntPtrRefUintCallD>(LibraryName, COMPort.DecodeString(typeof(COMPort), 1215259132, null, 7));
+            enumUsbDevicesCall = (IntPtrRefUintCall)NativeMethods.GetDelegate<IntPtrRefUintCall>(LibraryName, COMPort.Decoder.DecodeString(1269566494, 4, typeof(PrintImageSettings), 2));
+            openUsbByIdCall = (ShortPairCall)NativeMethods.GetDelegate<ShortPairCall>(LibraryName, RaldeRioDevice.DecodeString(59167052, 22, 8, 21));
+            openUsbCall = (IntPtrRefUintCallC)NativeMethods.GetDelegate<IntPtrRefUintCallC>(LibraryName, COMPort.DecodeString(1394001711, 5, null, 7));
+            enumEthDevicesCall = (IntPtrRefUintUintCall)NativeMethods.GetDelegate<IntPtrRefUintUintCall>(LibraryName, USBDevice.DecodeString(null, 1375502835, null, 3));
+            openEthCall = (IntPtrUintRefCall)NativeMethods.GetDelegate<IntPtrUintRefCall>(LibraryName, COMPort.Decoder.DecodeString(typeof(NoArgCall), 0, 367720599));
+            openEthDeviceCall = (IntPtrRefUintCall2)NativeMethods.GetDelegate<IntPtrRefUintCall2>(LibraryName, COMPort.DecodeString(typeof(DeviceInterop.ComSettingsData), 1215259170, null, 1));
+            enumComPortsCall = (IntPtrRefUintCall3)NativeMethods.GetDelegate<IntPtrRefUintCall3>(LibraryName, COMPort.Decoder.DecodeString(1269566704, 3, typeof(COMPort.Com_Settings_Baudrate), 15));
+            openComCall = (IntPtrRefUintCall5)NativeMethods.GetDelegate<IntPtrRefUintCall5>(LibraryName, RaldeRioDevice.DecodeString(59167078, 17, 5, 22));
+            openComPortCall = (IntPtrRefUintCall4)NativeMethods.GetDelegate<IntPtrRefUintCall4>(LibraryName, COMPort.DecodeString(1394001647, 7, null, 31));
         }
 
-        public uint SetLogVerbosity(RaldeRioAPIWrap.CcwLogVerbosity level, string logPath)
+        public uint InitLibrary(RaldeRioAPIWrap.CcwLogVerbosity level, string logPath)
         {
             GCHandle handle = default(GCHandle);
             IntPtr pathPtr = IntPtr.Zero;
@@ -145,7 +145,7 @@ namespace App.Printing
                 handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
                 pathPtr = handle.AddrOfPinnedObject();
             }
-            uint result = logLevelCall.Invoke((byte)level, pathPtr);
+            uint result = initLibraryCall.Invoke((byte)level, pathPtr);
             if (pathPtr != IntPtr.Zero)
             {
                 handle.Free();
@@ -153,27 +153,27 @@ namespace App.Printing
             return result;
         }
 
-        public uint GetVersion()
+        public uint DeInitLibrary()
         {
-            return versionCall.Invoke();
+            return deInitLibraryCall.Invoke();
         }
 
-        public uint GetLastError(uint deviceId)
+        public uint CloseDevice(uint deviceId)
         {
-            return lastErrorCall.Invoke(deviceId);
+            return closeDeviceCall.Invoke(deviceId);
         }
 
-        public uint GetStatus()
+        public uint GetLastError()
         {
-            return statusCall.Invoke();
+            return lastErrorCall.Invoke();
         }
 
-        public uint GetDeviceName(out string name)
+        public uint GetAPIVersion(out string name)
         {
             uint size = 256u;
             GCHandle handle = GCHandle.Alloc(new byte[(int)size], GCHandleType.Pinned);
             IntPtr bufferPtr = handle.AddrOfPinnedObject();
-            uint result = deviceNameCall.Invoke(bufferPtr);
+            uint result = apiVersionCall.Invoke(bufferPtr);
             byte[] bytes = new byte[(int)size];
             Marshal.Copy(bufferPtr, bytes, 0, (int)size);
             name = Encoding.Unicode.GetString(bytes);
@@ -185,18 +185,18 @@ namespace App.Printing
             return result;
         }
 
-        public uint ReadShortValue(uint deviceId, ref short value)
+        public uint GetProductId(uint deviceId, ref short value)
         {
-            return shortValueCall.Invoke(deviceId, ref value);
+            return productIdCall.Invoke(deviceId, ref value);
         }
 
-        public uint ReadStringValue(uint deviceId, out string value)
+        public uint GetFirmwareVersion(uint deviceId, out string value)
         {
             value = COMPort.Decoder.DecodeString(1269567081, 0, typeof(COMPort.Com_Settings_StopBits), 11);
             uint size = 256u;
             GCHandle handle = GCHandle.Alloc(new byte[(int)size], GCHandleType.Pinned);
             IntPtr bufferPtr = handle.AddrOfPinnedObject();
-            uint result = stringValueCall.Invoke(deviceId, bufferPtr);
+            uint result = firmwareVersionCall.Invoke(deviceId, bufferPtr);
             if (result == 0u)
             {
                 byte[] bytes = new byte[(int)size];
@@ -211,13 +211,13 @@ namespace App.Printing
             return result;
         }
 
-        public uint ReadStringValueB(uint deviceId, out string value)
+        public uint GetDeviceModel(uint deviceId, out string value)
         {
             value = COMPort.Decoder.DecodeString(1269567084, 5, typeof(DeviceInterop.UsbDeviceData), 14);
             uint size = 256u;
             GCHandle handle = GCHandle.Alloc(new byte[(int)size], GCHandleType.Pinned);
             IntPtr bufferPtr = handle.AddrOfPinnedObject();
-            uint result = stringValueCallB.Invoke(deviceId, bufferPtr);
+            uint result = deviceModelCall.Invoke(deviceId, bufferPtr);
             if (result == 0u)
             {
                 byte[] bytes = new byte[(int)size];
@@ -240,10 +240,10 @@ namespace App.Printing
             return result;
         }
 
-        public uint GetBoolFlag(uint deviceId, ref bool flag)
+        public uint GetPrintAvailable(uint deviceId, ref bool flag)
         {
             uint raw = 0u;
-            uint result = boolFlagCall.Invoke(deviceId, ref raw);
+            uint result = printAvailableCall.Invoke(deviceId, ref raw);
             if (result == 0u)
             {
                 flag = ConversionHelpers.IsZero(raw);
@@ -251,49 +251,49 @@ namespace App.Printing
             return result;
         }
 
-        public uint GetUintValue(uint deviceId, ref uint value)
+        public uint GetPrinterResolution(uint deviceId, ref uint dpi)
         {
-            return uintValueCall.Invoke(deviceId, ref value);
+            return printerResolutionCall.Invoke(deviceId, ref dpi);
         }
 
-        public uint GetUintValueB(uint deviceId, ref uint value)
+        public uint GetPrintWidth(uint deviceId, ref uint width)
         {
-            return uintValueCallB.Invoke(deviceId, ref value);
+            return getPrintWidthCall.Invoke(deviceId, ref width);
         }
 
-        public uint SetUintValue(uint deviceId, uint value)
+        public uint SetPrintWidth(uint deviceId, uint width)
         {
-            return setUintCall.Invoke(deviceId, value);
+            return setPrintWidthCall.Invoke(deviceId, width);
         }
 
-        public uint GetUintValueC(uint deviceId, ref uint value)
+        public uint GetReadTimeout(uint deviceId, ref uint timeout)
         {
-            return uintValueCallC.Invoke(deviceId, ref value);
+            return getReadTimeoutCall.Invoke(deviceId, ref timeout);
         }
 
-        public uint SetUintValueB(uint deviceId, uint value)
+        public uint SetReadTimeout(uint deviceId, uint timeout)
         {
-            return setUintCallB.Invoke(deviceId, value);
+            return setReadTimeoutCall.Invoke(deviceId, timeout);
         }
 
-        public uint GetUintValueD(uint deviceId, ref uint value)
+        public uint GetWriteTimeout(uint deviceId, ref uint timeout)
         {
-            return uintValueCallD.Invoke(deviceId, ref value);
+            return getWriteTimeoutCall.Invoke(deviceId, ref timeout);
         }
 
-        public uint SetUintValueC(uint deviceId, uint value)
+        public uint SetWriteTimeout(uint deviceId, uint timeout)
         {
-            return setUintCallC.Invoke(deviceId, value);
+            return setWriteTimeoutCall.Invoke(deviceId, timeout);
         }
 
-        public uint GetUintByIndex(uint deviceId)
+        public uint ClearReadBuffer(uint deviceId)
         {
-            return uintByIndexCall.Invoke(deviceId);
+            return clearReadBufferCall.Invoke(deviceId);
         }
 
-        public uint GetByteByIndex(uint deviceId)
+        public uint ClearWriteBuffer(uint deviceId)
         {
-            return byteByIndexCall.Invoke(deviceId);
+            return clearWriteBufferCall.Invoke(deviceId);
         }
 
         public uint ReadBufferValue(uint deviceId, ref byte[] data)
@@ -326,9 +326,9 @@ namespace App.Printing
             return result;
         }
 
-        public uint SetUintValueD(uint deviceId, uint value)
+        public uint Feed(uint deviceId, uint lines)
         {
-            return setUintCallD.Invoke(deviceId, value);
+            return feedCall.Invoke(deviceId, lines);
         }
 
         public uint CutPaper(uint deviceId, RaldeRioDevice.CutType cutType)
@@ -336,19 +336,19 @@ namespace App.Printing
             return cutCall.Invoke(deviceId, (byte)cutType);
         }
 
-        public uint EjectCash(uint deviceId, RaldeRioDevice.EjectType ejectType)
+        public uint Eject(uint deviceId, RaldeRioDevice.EjectType ejectType)
         {
             return ejectCall.Invoke(deviceId, (byte)ejectType);
         }
 
-        public uint EjectCashWithTime(uint deviceId, RaldeRioDevice.EjectType ejectType, uint time)
+        public uint EjectWithTimeout(uint deviceId, RaldeRioDevice.EjectType ejectType, uint time)
         {
             return ejectWithTimeCall.Invoke(deviceId, (byte)ejectType, time);
         }
 
-        public uint SetUintValueE(uint deviceId, uint value)
+        public uint Present(uint deviceId, uint millimetres)
         {
-            return setUintCallE.Invoke(deviceId, value);
+            return presentCall.Invoke(deviceId, millimetres);
         }
 
         public uint AlignPaper(uint deviceId, RaldeRioDevice.PaperAlignType alignType)
@@ -361,10 +361,10 @@ namespace App.Printing
             return cashDrawerCall.Invoke(deviceId, (byte)drawerType, onTime, offTime);
         }
 
-        public uint GetBoolFlagB(uint deviceId, ref bool flag)
+        public uint PrinterIsReady(uint deviceId, ref bool flag)
         {
             uint raw = 0u;
-            uint result = boolFlagCallB.Invoke(deviceId, ref raw);
+            uint result = printerIsReadyCall.Invoke(deviceId, ref raw);
             if (result == 0u)
             {
                 flag = ConversionHelpers.IsZero(raw);
@@ -372,11 +372,11 @@ namespace App.Printing
             return result;
         }
 
-        public uint GetStructValue(uint deviceId, ref uint value, ref DeviceInterop.CounterBlock counters)
+        public uint GetPrinterFullStatus(uint deviceId, ref uint status, ref DeviceInterop.CounterBlock counters)
         {
             IntPtr structPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInterop.CounterBlock)));
             Marshal.StructureToPtr(counters, structPtr, false);
-            uint result = structValueCall.Invoke(deviceId, ref value, structPtr);
+            uint result = fullStatusCall.Invoke(deviceId, ref status, structPtr);
             if (result == 0u)
             {
                 counters = (DeviceInterop.CounterBlock)Marshal.PtrToStructure(structPtr, typeof(DeviceInterop.CounterBlock));
@@ -385,7 +385,7 @@ namespace App.Printing
             return result;
         }
 
-        public uint WriteStringFlag(uint deviceId, string text, bool flag)
+        public uint PrintText(uint deviceId, string text, bool flag)
         {
             uint rawFlag = ConversionHelpers.BoolToUInt(flag);
             List<byte> buffer = new List<byte>();
@@ -394,12 +394,12 @@ namespace App.Printing
             buffer.Add(0);
             GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
             IntPtr textPtr = handle.AddrOfPinnedObject();
-            uint result = stringFlagCall.Invoke(deviceId, textPtr, rawFlag);
+            uint result = printTextCall.Invoke(deviceId, textPtr, rawFlag);
             handle.Free();
             return result;
         }
 
-        public uint WriteStructString(uint deviceId, string text, DeviceInterop.FontSettingsData font, bool flag)
+        public uint PrintTextWithFont(uint deviceId, string text, DeviceInterop.FontSettingsData font, bool flag)
         {
             uint rawFlag = ConversionHelpers.BoolToUInt(flag);
             List<byte> buffer = new List<byte>();
@@ -410,7 +410,7 @@ namespace App.Printing
             IntPtr textPtr = handle.AddrOfPinnedObject();
             IntPtr fontPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInterop.FontSettingsData)));
             Marshal.StructureToPtr(font, fontPtr, false);
-            uint result = structStringCall.Invoke(deviceId, textPtr, fontPtr, rawFlag);
+            uint result = printTextWithFontCall.Invoke(deviceId, textPtr, fontPtr, rawFlag);
             handle.Free();
             Marshal.FreeHGlobal(fontPtr);
             return result;
@@ -427,23 +427,23 @@ namespace App.Printing
             return imageModeCall.Invoke(deviceId, (byte)mode, value);
         }
 
-        public uint SetBoolFlagB(uint deviceId, bool flag)
+        public uint SetPageModeToRoll(uint deviceId, bool flag)
         {
             uint rawFlag = ConversionHelpers.BoolToUInt(flag);
-            return setBoolCallB.Invoke(deviceId, rawFlag);
+            return pageModeToRollCall.Invoke(deviceId, rawFlag);
         }
 
-        public uint SetUintValueF(uint deviceId, uint value)
+        public uint SetGraphicsTopMargin(uint deviceId, uint margin)
         {
-            return setUintCallF.Invoke(deviceId, value);
+            return setTopMarginCall.Invoke(deviceId, margin);
         }
 
-        public uint GetUintValueE(uint deviceId, ref uint value)
+        public uint GetGraphicsTopMargin(uint deviceId, ref uint margin)
         {
-            return uintValueCallE.Invoke(deviceId, ref value);
+            return getTopMarginCall.Invoke(deviceId, ref margin);
         }
 
-        public uint WriteStructPointer(uint deviceId, string path, DeviceInterop.ImageSettingsData settings)
+        public uint PrintImageFromPath(uint deviceId, string path, DeviceInterop.ImageSettingsData settings)
         {
             List<byte> buffer = new List<byte>();
             buffer.AddRange(Encoding.Unicode.GetBytes(path));
@@ -453,7 +453,7 @@ namespace App.Printing
             IntPtr pathPtr = handle.AddrOfPinnedObject();
             IntPtr settingsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInterop.ImageSettingsData)));
             Marshal.StructureToPtr(settings, settingsPtr, false);
-            uint result = structPointerCall.Invoke(deviceId, pathPtr, settingsPtr);
+            uint result = printImageFromPathCall.Invoke(deviceId, pathPtr, settingsPtr);
             handle.Free();
             Marshal.FreeHGlobal(settingsPtr);
             return result;
@@ -472,7 +472,7 @@ namespace App.Printing
             return result;
         }
 
-        public uint WriteStructText(uint deviceId, string text, DeviceInterop.BarcodeSettingsData settings)
+        public uint PrintBarcode(uint deviceId, string text, DeviceInterop.BarcodeSettingsData settings)
         {
             List<byte> buffer = new List<byte>();
             buffer.AddRange(Encoding.Unicode.GetBytes(text));
@@ -482,26 +482,26 @@ namespace App.Printing
             IntPtr textPtr = handle.AddrOfPinnedObject();
             IntPtr settingsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInterop.BarcodeSettingsData)));
             Marshal.StructureToPtr(settings, settingsPtr, false);
-            uint result = structTextCall.Invoke(deviceId, textPtr, settingsPtr);
+            uint result = printBarcodeCall.Invoke(deviceId, textPtr, settingsPtr);
             handle.Free();
             Marshal.FreeHGlobal(settingsPtr);
             return result;
         }
 
-        public uint WriteStructBytes(uint deviceId, byte[] data, DeviceInterop.BarcodeSettingsData settings)
+        public uint PrintBarcodeBytes(uint deviceId, byte[] data, DeviceInterop.BarcodeSettingsData settings)
         {
             uint length = (uint)data.Length;
             GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
             IntPtr dataPtr = handle.AddrOfPinnedObject();
             IntPtr settingsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInterop.BarcodeSettingsData)));
             Marshal.StructureToPtr(settings, settingsPtr, false);
-            uint result = structBytesCall.Invoke(deviceId, dataPtr, length, settingsPtr);
+            uint result = printBarcodeBytesCall.Invoke(deviceId, dataPtr, length, settingsPtr);
             handle.Free();
             Marshal.FreeHGlobal(settingsPtr);
             return result;
         }
 
-        public uint ReadObjectValue(uint deviceId, string name, ref object value)
+        public uint GetVariable(uint deviceId, string name, ref object value)
         {
             uint result = 0u;
             if (string.Compare(name, USBDevice.DecodeString(name, 1375502720, null, 0)) == 0)
@@ -513,7 +513,7 @@ namespace App.Printing
                 GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
                 IntPtr namePtr = handle.AddrOfPinnedObject();
                 uint raw = 0u;
-                result = readObjectCall.Invoke(deviceId, namePtr, ref raw);
+                result = getVariableCall.Invoke(deviceId, namePtr, ref raw);
                 if (result == 0u)
                 {
                     value = ConversionHelpers.IsZero(raw);
@@ -529,7 +529,7 @@ namespace App.Printing
                 GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
                 IntPtr namePtr = handle.AddrOfPinnedObject();
                 uint raw = 0u;
-                result = readObjectCall.Invoke(deviceId, namePtr, ref raw);
+                result = getVariableCall.Invoke(deviceId, namePtr, ref raw);
                 if (result == 0u)
                 {
                     value = ConversionHelpers.IsZero(raw);
@@ -545,7 +545,7 @@ namespace App.Printing
                 GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
                 IntPtr namePtr = handle.AddrOfPinnedObject();
                 uint raw = 0u;
-                result = readObjectCall.Invoke(deviceId, namePtr, ref raw);
+                result = getVariableCall.Invoke(deviceId, namePtr, ref raw);
                 if (result == 0u)
                 {
                     value = raw;
@@ -555,7 +555,7 @@ namespace App.Printing
             return result;
         }
 
-        public uint ReadObjectValueB(uint deviceId, string name, object value)
+        public uint SetVariable(uint deviceId, string name, object value)
         {
             uint result = 0u;
             if (string.Compare(name, USBDevice.DecodeString(null, 1375502722, null, 2)) == 0)
@@ -567,7 +567,7 @@ namespace App.Printing
                 GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
                 IntPtr namePtr = handle.AddrOfPinnedObject();
                 uint raw = ConversionHelpers.BoolToUInt((bool)value);
-                result = readObjectCallB.Invoke(deviceId, namePtr, ref raw);
+                result = setVariableCall.Invoke(deviceId, namePtr, ref raw);
                 handle.Free();
             }
             else if (string.Compare(name, USBDevice.DecodeString(name, 1375502768, null, 5)) == 0)
@@ -579,7 +579,7 @@ namespace App.Printing
                 GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
                 IntPtr namePtr = handle.AddrOfPinnedObject();
                 uint raw = ConversionHelpers.BoolToUInt((bool)value);
-                result = readObjectCallB.Invoke(deviceId, namePtr, ref raw);
+                result = setVariableCall.Invoke(deviceId, namePtr, ref raw);
                 handle.Free();
             }
             return result;
@@ -609,7 +609,7 @@ namespace App.Printing
             return result;
         }
 
-        public uint SendTextData(string target, string text, string options)
+        public uint BinFileToPrintSpooler(string target, string text, string options)
         {
             List<byte> targetBuffer = new List<byte>();
             targetBuffer.AddRange(Encoding.Unicode.GetBytes(target));
@@ -636,10 +636,10 @@ namespace App.Printing
             return result;
         }
 
-        public uint EnumerateDevices(ref DeviceInterop.RecordData[] devices)
+        public uint EnumInstalledPrinters(ref DeviceInterop.RecordData[] devices)
         {
             uint count = 0u;
-            uint result = enumerateDevicesCall.Invoke(IntPtr.Zero, ref count);
+            uint result = enumInstalledPrintersCall.Invoke(IntPtr.Zero, ref count);
             if (result != 0u)
             {
                 return result;
@@ -652,7 +652,7 @@ namespace App.Printing
             int itemSize = Marshal.SizeOf(typeof(DeviceInterop.RecordData));
             IntPtr listPtr = Marshal.AllocHGlobal(itemSize * (int)count);
             List<DeviceInterop.RecordData> items = new List<DeviceInterop.RecordData>();
-            result = enumerateDevicesCall.Invoke(listPtr, ref count);
+            result = enumInstalledPrintersCall.Invoke(listPtr, ref count);
             if (result == 0u)
             {
                 for (int i = 0; i < count; i++)
@@ -665,7 +665,7 @@ namespace App.Printing
             return result;
         }
 
-        public uint WriteTextValue(string text, ref uint value)
+        public uint OpenInstalledPrinter(string text, ref uint deviceHandle)
         {
             List<byte> buffer = new List<byte>();
             buffer.AddRange(Encoding.Unicode.GetBytes(text));
@@ -673,15 +673,15 @@ namespace App.Printing
             buffer.Add(0);
             GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
             IntPtr textPtr = handle.AddrOfPinnedObject();
-            uint result = textValueCall.Invoke(textPtr, ref value);
+            uint result = openInstalledPrinterCall.Invoke(textPtr, ref deviceHandle);
             handle.Free();
             return result;
         }
 
-        public uint EnumerateStructs(ref DeviceInterop.UsbDeviceData[] devices)
+        public uint EnumUSBDevices(ref DeviceInterop.UsbDeviceData[] devices)
         {
             uint count = 0u;
-            uint result = enumerateStructsCall.Invoke(IntPtr.Zero, ref count);
+            uint result = enumUsbDevicesCall.Invoke(IntPtr.Zero, ref count);
             if (result != 0u)
             {
                 return result;
@@ -694,7 +694,7 @@ namespace App.Printing
             int itemSize = Marshal.SizeOf(typeof(DeviceInterop.UsbDeviceData));
             IntPtr listPtr = Marshal.AllocHGlobal(itemSize * (int)count);
             List<DeviceInterop.UsbDeviceData> items = new List<DeviceInterop.UsbDeviceData>();
-            result = enumerateStructsCall.Invoke(listPtr, ref count);
+            result = enumUsbDevicesCall.Invoke(listPtr, ref count);
             if (result == 0u)
             {
                 for (int i = 0; i < count; i++)
@@ -707,7 +707,7 @@ namespace App.Printing
             return result;
         }
 
-        public uint GetShortValues(short first, short second, string text, ref uint value)
+        public uint OpenPrinterUSBById(short vid, short pid, string text, ref uint deviceHandle)
         {
             List<byte> buffer = new List<byte>();
             buffer.AddRange(Encoding.Unicode.GetBytes(text));
@@ -715,24 +715,24 @@ namespace App.Printing
             buffer.Add(0);
             GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
             IntPtr textPtr = handle.AddrOfPinnedObject();
-            uint result = shortValuesCall.Invoke(first, second, textPtr, ref value);
+            uint result = openUsbByIdCall.Invoke(vid, pid, textPtr, ref deviceHandle);
             handle.Free();
             return result;
         }
 
-        public uint WriteStructValue(DeviceInterop.UsbDeviceData device, ref uint value)
+        public uint OpenPrinterUSB(DeviceInterop.UsbDeviceData device, ref uint deviceHandle)
         {
             IntPtr devicePtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInterop.UsbDeviceData)));
             Marshal.StructureToPtr(device, devicePtr, false);
-            uint result = structValueWriteCall.Invoke(devicePtr, ref value);
+            uint result = openUsbCall.Invoke(devicePtr, ref deviceHandle);
             Marshal.FreeHGlobal(devicePtr);
             return result;
         }
 
-        public uint EnumerateEntries(ref DeviceInterop.DocumentInfoData[] entries, uint filter)
+        public uint EnumETHDevices(ref DeviceInterop.DocumentInfoData[] entries, uint timeout)
         {
             uint count = 0u;
-            uint result = enumerateEntriesCall.Invoke(IntPtr.Zero, ref count, filter);
+            uint result = enumEthDevicesCall.Invoke(IntPtr.Zero, ref count, timeout);
             if (result != 0u)
             {
                 return result;
@@ -745,7 +745,7 @@ namespace App.Printing
             int itemSize = Marshal.SizeOf(typeof(DeviceInterop.DocumentInfoData));
             IntPtr listPtr = Marshal.AllocHGlobal(itemSize * (int)count);
             List<DeviceInterop.DocumentInfoData> items = new List<DeviceInterop.DocumentInfoData>();
-            result = enumerateEntriesCall.Invoke(listPtr, ref count, filter);
+            result = enumEthDevicesCall.Invoke(listPtr, ref count, timeout);
             if (result == 0u)
             {
                 for (int i = 0; i < count; i++)
@@ -758,7 +758,7 @@ namespace App.Printing
             return result;
         }
 
-        public uint WriteTextUint(string text, uint value, ref uint output)
+        public uint OpenPrinterETH(string text, uint port, ref uint deviceHandle)
         {
             List<byte> buffer = new List<byte>();
             buffer.AddRange(Encoding.Unicode.GetBytes(text));
@@ -766,24 +766,24 @@ namespace App.Printing
             buffer.Add(0);
             GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
             IntPtr textPtr = handle.AddrOfPinnedObject();
-            uint result = textUintCall.Invoke(textPtr, value, ref output);
+            uint result = openEthCall.Invoke(textPtr, port, ref deviceHandle);
             handle.Free();
             return result;
         }
 
-        public uint WriteEntry(DeviceInterop.DocumentInfoData entry, ref uint value)
+        public uint OpenPrinterETHDevice(DeviceInterop.DocumentInfoData entry, ref uint deviceHandle)
         {
             IntPtr entryPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInterop.DocumentInfoData)));
             Marshal.StructureToPtr(entry, entryPtr, false);
-            uint result = entryCall.Invoke(entryPtr, ref value);
+            uint result = openEthDeviceCall.Invoke(entryPtr, ref deviceHandle);
             Marshal.FreeHGlobal(entryPtr);
             return result;
         }
 
-        public uint EnumerateItems(ref DeviceInterop.ComSettingsData[] items)
+        public uint EnumCOMPorts(ref DeviceInterop.ComSettingsData[] items)
         {
             uint count = 0u;
-            uint result = enumerateItemsCall.Invoke(IntPtr.Zero, ref count);
+            uint result = enumComPortsCall.Invoke(IntPtr.Zero, ref count);
             if (result != 0u)
             {
                 return result;
@@ -796,7 +796,7 @@ namespace App.Printing
             int itemSize = Marshal.SizeOf(typeof(DeviceInterop.ComSettingsData));
             IntPtr listPtr = Marshal.AllocHGlobal(itemSize * (int)count);
             List<DeviceInterop.ComSettingsData> list = new List<DeviceInterop.ComSettingsData>();
-            result = enumerateItemsCall.Invoke(listPtr, ref count);
+            result = enumComPortsCall.Invoke(listPtr, ref count);
             if (result == 0u)
             {
                 for (int i = 0; i < count; i++)
@@ -809,7 +809,7 @@ namespace App.Printing
             return result;
         }
 
-        public uint WriteTextUintB(string text, ref uint value)
+        public uint OpenPrinterCOM(string text, ref uint deviceHandle)
         {
             List<byte> buffer = new List<byte>();
             buffer.AddRange(Encoding.Unicode.GetBytes(text));
@@ -817,16 +817,16 @@ namespace App.Printing
             buffer.Add(0);
             GCHandle handle = GCHandle.Alloc(buffer.ToArray(), GCHandleType.Pinned);
             IntPtr textPtr = handle.AddrOfPinnedObject();
-            uint result = textUintCallB.Invoke(textPtr, ref value);
+            uint result = openComCall.Invoke(textPtr, ref deviceHandle);
             handle.Free();
             return result;
         }
 
-        public uint WriteItem(DeviceInterop.ComSettingsData item, ref uint value)
+        public uint OpenPrinterCOMPort(DeviceInterop.ComSettingsData item, ref uint deviceHandle)
         {
             IntPtr itemPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DeviceInterop.ComSettingsData)));
             Marshal.StructureToPtr(item, itemPtr, false);
-            uint result = itemCall.Invoke(itemPtr, ref value);
+            uint result = openComPortCall.Invoke(itemPtr, ref deviceHandle);
             Marshal.FreeHGlobal(itemPtr);
             return result;
         }

@@ -106,7 +106,7 @@ namespace Custom.RaldeRioAPI
 
             if (m_bInitialized == true) return;
 
-            if ((dwErrorCode = m_ccw.SetLogVerbosity(m_ccwLogVerbosity, m_strLogFolderPath)) != 0)
+            if ((dwErrorCode = m_ccw.InitLibrary(m_ccwLogVerbosity, m_strLogFolderPath)) != 0)
             {
                 // API function may be returning an error value:
                 if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode))
@@ -119,7 +119,7 @@ namespace Custom.RaldeRioAPI
             }
 
             objVariable = dwLibraryVersion;
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.ReadObjectValue(0, "API_VERSION", ref objVariable)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.GetVariable(0, "API_VERSION", ref objVariable)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);
@@ -157,7 +157,7 @@ namespace Custom.RaldeRioAPI
 
             if (m_bInitialized == true)
             {
-                if ((dwErrorCode = m_ccw.GetVersion()) != 0)
+                if ((dwErrorCode = m_ccw.DeInitLibrary()) != 0)
                 {
                     // API function may be returning an error value:
                     if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode))
@@ -213,7 +213,7 @@ namespace Custom.RaldeRioAPI
                     RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_LIBRARY_NOTINIZIALIZED);
             }
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.GetDeviceName(
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.GetAPIVersion(
                     out strAPIVersion)))
             {
                 // API function returned an error value:
@@ -257,7 +257,7 @@ namespace Custom.RaldeRioAPI
 
             Logger.Write(Logger.GetLogger(), Logger.Info, "" + var);
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.ReadObjectValue(
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.GetVariable(
                     device == null ? 0 : device.DeviceId, var, ref objVariable)))
             {
                 // API function returned an error value:
@@ -298,7 +298,7 @@ namespace Custom.RaldeRioAPI
 
             Logger.Write(Logger.GetLogger(), Logger.Info, var + " = " + value);
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.ReadObjectValueB(0, var, value)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.SetVariable(0, var, value)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);
@@ -359,7 +359,7 @@ namespace Custom.RaldeRioAPI
             Logger.Write(Logger.GetLogger(), Logger.Info, strFilePath.ToString());
             Logger.Write(Logger.GetLogger(), Logger.Info, "" + strDocName);
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.SendTextData(
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.BinFileToPrintSpooler(
                        strPrinterName, strFilePath, strDocName)))
             {
                 // API function returned an error value:
@@ -395,7 +395,7 @@ namespace Custom.RaldeRioAPI
 
             arrCcwPrinterInfo = new DeviceInterop.RecordData[0];
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.EnumerateDevices(ref arrCcwPrinterInfo)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.EnumInstalledPrinters(ref arrCcwPrinterInfo)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);
@@ -452,7 +452,7 @@ namespace Custom.RaldeRioAPI
 
             dwHandle = 0;
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.WriteTextValue(
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.OpenInstalledPrinter(
                    strPrinterName, ref dwHandle)))
             {
                 // API function returned an error value:
@@ -493,7 +493,7 @@ namespace Custom.RaldeRioAPI
             // Init UsbDeviceData array
             arrCcwUsbDevices = new DeviceInterop.UsbDeviceData[0];
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.EnumerateStructs(ref arrCcwUsbDevices)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.EnumUSBDevices(ref arrCcwUsbDevices)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);
@@ -567,7 +567,7 @@ namespace Custom.RaldeRioAPI
 
             pCcwUsbRef = udevice.ToSnapshot();
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.WriteStructValue(pCcwUsbRef, ref dwDeviceHandle)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.OpenPrinterUSB(pCcwUsbRef, ref dwDeviceHandle)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);
@@ -609,7 +609,7 @@ namespace Custom.RaldeRioAPI
             // Init DocumentInfoData array
             arrCcwEthDevices = new DeviceInterop.DocumentInfoData[0];
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.EnumerateEntries(ref arrCcwEthDevices, dwSearchTimeout)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.EnumETHDevices(ref arrCcwEthDevices, dwSearchTimeout)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);
@@ -668,7 +668,7 @@ namespace Custom.RaldeRioAPI
             Logger.Write(Logger.GetLogger(), Logger.Info, strPrinterIPAddress.ToString());
             Logger.Write(Logger.GetLogger(), Logger.Info, dwPrinterIPPort.ToString());                      
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.WriteTextUint(
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.OpenPrinterETH(
                     strPrinterIPAddress, dwPrinterIPPort, ref dwDeviceHandle)))
             {
                 // API function returned an error value:
@@ -734,7 +734,7 @@ namespace Custom.RaldeRioAPI
 
             pCcwETHRef = ethdevice.ToSettings();
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.WriteEntry(pCcwETHRef, ref dwDeviceHandle)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.OpenPrinterETHDevice(pCcwETHRef, ref dwDeviceHandle)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);
@@ -774,7 +774,7 @@ namespace Custom.RaldeRioAPI
             // Init ComSettingsData array
             arrCcwComPorts = new DeviceInterop.ComSettingsData[0];
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.EnumerateItems(ref arrCcwComPorts)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.EnumCOMPorts(ref arrCcwComPorts)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);
@@ -831,7 +831,7 @@ namespace Custom.RaldeRioAPI
 
             Logger.Write(Logger.GetLogger(), Logger.Info, strcport.ToString());
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.WriteTextUintB(
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.OpenPrinterCOM(
                          strcport, ref dwDeviceHandle)))
             {
                 // API function returned an error value:
@@ -890,7 +890,7 @@ namespace Custom.RaldeRioAPI
 
             pCcwCommRef = cport.GetCcwComPortRef();
 
-            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.WriteItem(pCcwCommRef, ref dwDeviceHandle)))
+            if (!RaldeRioAPIWrapException.CheckResult(dwErrorCode = m_ccw.OpenPrinterCOMPort(pCcwCommRef, ref dwDeviceHandle)))
             {
                 // API function returned an error value:
                 throw new RaldeRioAPIWrapException(dwErrorCode);

@@ -70,7 +70,7 @@ namespace Custom.RaldeRioAPI
 
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("RaldeRioDevice.Terminate() + HANDLE : {0}", DeviceId));
 
-            result = m_PrinterApi.GetLastError(DeviceId);
+            result = m_PrinterApi.CloseDevice(DeviceId);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
             {
@@ -90,7 +90,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.GetInfoFirmwareVersion() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.ReadStringValue(DeviceId, out strRetBuf);
+            UInt32 result = m_PrinterApi.GetFirmwareVersion(DeviceId, out strRetBuf);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -113,7 +113,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.GetInfoDeviceModel() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.ReadStringValueB(DeviceId, out strRetBuf);
+            UInt32 result = m_PrinterApi.GetDeviceModel(DeviceId, out strRetBuf);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -157,7 +157,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.GetCapPrintAvailable() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetBoolFlag(DeviceId, ref ret);
+            UInt32 result = m_PrinterApi.GetPrintAvailable(DeviceId, ref ret);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -179,7 +179,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.GetCapPrinterResolution() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetUintValue(DeviceId, ref dwRetVal);
+            UInt32 result = m_PrinterApi.GetPrinterResolution(DeviceId, ref dwRetVal);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -201,7 +201,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.GetCapPrintWidth() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetUintValueB(DeviceId, ref dwRetVal);
+            UInt32 result = m_PrinterApi.GetPrintWidth(DeviceId, ref dwRetVal);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -228,7 +228,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("uiNewPrintWidth : {0}", uiNewPrintWidth));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.SetUintValue(DeviceId, uiNewPrintWidth);
+            UInt32 result = m_PrinterApi.SetPrintWidth(DeviceId, uiNewPrintWidth);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -246,7 +246,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.PrinterIsReady() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetBoolFlagB(DeviceId, ref retStatus);
+            UInt32 result = m_PrinterApi.PrinterIsReady(DeviceId, ref retStatus);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -268,7 +268,7 @@ namespace Custom.RaldeRioAPI
 
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.GetPrinterFullStatus() Start");
 
-            UInt32 result = m_PrinterApi.GetStructValue(DeviceId, ref status, ref stPrinterState);
+            UInt32 result = m_PrinterApi.GetPrinterFullStatus(DeviceId, ref status, ref stPrinterState);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
             {
@@ -299,7 +299,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("bAddLF : {0}", bAddLF));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.WriteStringFlag(DeviceId, strText, bAddLF);
+            UInt32 result = m_PrinterApi.PrintText(DeviceId, strText, bAddLF);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -332,7 +332,7 @@ namespace Custom.RaldeRioAPI
             DeviceInterop.FontSettingsData stFontSetting = printFont.Get();
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.WriteStructString(DeviceId, strText, stFontSetting, bAddLF);
+            UInt32 result = m_PrinterApi.PrintTextWithFont(DeviceId, strText, stFontSetting, bAddLF);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -369,7 +369,7 @@ namespace Custom.RaldeRioAPI
             DeviceInterop.ImageSettingsData stImageSetting = printImage.Get();
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.WriteStructPointer(DeviceId, strImageFilePath, stImageSetting);
+            UInt32 result = m_PrinterApi.PrintImageFromPath(DeviceId, strImageFilePath, stImageSetting);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -401,7 +401,7 @@ namespace Custom.RaldeRioAPI
             DeviceInterop.BarcodeSettingsData stBarcode = printBarcode.Get();
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.WriteStructText(DeviceId, strBrcText, stBarcode);
+            UInt32 result = m_PrinterApi.PrintBarcode(DeviceId, strBrcText, stBarcode);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -437,7 +437,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("bRollMode : {0}", bRollMode));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.SetBoolFlagB(DeviceId, bRollMode);
+            UInt32 result = m_PrinterApi.SetPageModeToRoll(DeviceId, bRollMode);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -455,7 +455,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("uiTopMargin : {0}", uiTopMargin));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.SetUintValueF(DeviceId, uiTopMargin);
+            UInt32 result = m_PrinterApi.SetGraphicsTopMargin(DeviceId, uiTopMargin);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -474,7 +474,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.GetGraphicsTopMargin() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetUintValueE(DeviceId, ref uiTopMargin);
+            UInt32 result = m_PrinterApi.GetGraphicsTopMargin(DeviceId, ref uiTopMargin);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -496,7 +496,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.CommGetReadTimeout() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetUintValueC(DeviceId, ref uiReadTimeout);
+            UInt32 result = m_PrinterApi.GetReadTimeout(DeviceId, ref uiReadTimeout);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -517,7 +517,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("uiRTimeout : {0}", uiRTimeout));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.SetUintValueB(DeviceId, uiRTimeout);
+            UInt32 result = m_PrinterApi.SetReadTimeout(DeviceId, uiRTimeout);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -536,7 +536,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.CommGetWriteTimeout() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetUintValueD(DeviceId, ref uiWriteTimeout);
+            UInt32 result = m_PrinterApi.GetWriteTimeout(DeviceId, ref uiWriteTimeout);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -557,7 +557,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("uiWTimeout : {0}", uiWTimeout));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.SetUintValueC(DeviceId, uiWTimeout);
+            UInt32 result = m_PrinterApi.SetWriteTimeout(DeviceId, uiWTimeout);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -574,7 +574,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.CommClearReadBuffer() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetUintByIndex(DeviceId);
+            UInt32 result = m_PrinterApi.ClearReadBuffer(DeviceId);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -591,7 +591,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.CommClearWriteBuffer() Start");
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.GetByteByIndex(DeviceId);
+            UInt32 result = m_PrinterApi.ClearWriteBuffer(DeviceId);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -609,7 +609,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("nFeeds : {0}", nFeeds));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.SetUintValueD(DeviceId, nFeeds);
+            UInt32 result = m_PrinterApi.Feed(DeviceId, nFeeds);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -645,7 +645,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("ejtype : {0}", ejtype));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.EjectCash(DeviceId, ejtype);
+            UInt32 result = m_PrinterApi.Eject(DeviceId, ejtype);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -663,7 +663,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("timeOutms : {0}", timeOutms));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.EjectCashWithTime(DeviceId, ejtype, timeOutms);
+            UInt32 result = m_PrinterApi.EjectWithTimeout(DeviceId, ejtype, timeOutms);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
@@ -681,7 +681,7 @@ namespace Custom.RaldeRioAPI
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("presentMM : {0}", presentMM));
 
             SpinWait.SpinUntil(TryEnterWorkingState);
-            UInt32 result = m_PrinterApi.SetUintValueE(DeviceId, presentMM);
+            UInt32 result = m_PrinterApi.Present(DeviceId, presentMM);
             Interlocked.Exchange(ref m_DWorkingState, 0);
 
             if (!RaldeRioAPIWrapException.CheckResult(result))
