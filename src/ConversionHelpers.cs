@@ -35,7 +35,7 @@ namespace App.Printing
         /// <summary>
         /// Returns true if the value is non-zero; otherwise, returns false.
         /// </summary>
-        public static bool IsZero(uint value)
+        public static bool UIntToBool(uint value)
         {
             if (value == 0)
             {

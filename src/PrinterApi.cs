@@ -240,13 +240,13 @@ namespace App.Printing
             return result;
         }
 
-        public uint GetPrintAvailable(uint deviceId, ref bool flag)
+        public uint GetPrintAvailable(uint deviceId, ref bool available)
         {
             uint raw = 0u;
             uint result = printAvailableCall.Invoke(deviceId, ref raw);
             if (result == 0u)
             {
-                flag = ConversionHelpers.IsZero(raw);
+                available = ConversionHelpers.UIntToBool(raw);
             }
             return result;
         }
@@ -361,13 +361,13 @@ namespace App.Printing
             return cashDrawerCall.Invoke(deviceId, (byte)drawerType, onTime, offTime);
         }
 
-        public uint PrinterIsReady(uint deviceId, ref bool flag)
+        public uint PrinterIsReady(uint deviceId, ref bool ready)
         {
             uint raw = 0u;
             uint result = printerIsReadyCall.Invoke(deviceId, ref raw);
             if (result == 0u)
             {
-                flag = ConversionHelpers.IsZero(raw);
+                ready = ConversionHelpers.UIntToBool(raw);
             }
             return result;
         }
@@ -516,7 +516,7 @@ namespace App.Printing
                 result = getVariableCall.Invoke(deviceId, namePtr, ref raw);
                 if (result == 0u)
                 {
-                    value = ConversionHelpers.IsZero(raw);
+                    value = ConversionHelpers.UIntToBool(raw);
                 }
                 handle.Free();
             }
@@ -532,7 +532,7 @@ namespace App.Printing
                 result = getVariableCall.Invoke(deviceId, namePtr, ref raw);
                 if (result == 0u)
                 {
-                    value = ConversionHelpers.IsZero(raw);
+                    value = ConversionHelpers.UIntToBool(raw);
                 }
                 handle.Free();
             }
