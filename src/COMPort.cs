@@ -257,15 +257,6 @@ namespace Custom.RaldeRioAPI
             }
         }
 
-        internal static class ႥႤ
-        {
-            [System.Security.SecuritySafeCritical]
-            internal static string Ⴓ(int key, int offset, Type owner, int key2)
-            {
-                return LookUp(key - offset);
-            }
-        }
-
         #endregion
     }
 }

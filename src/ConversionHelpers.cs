@@ -46,13 +46,13 @@ namespace App.Printing
 
         public static string FormatByteArray(byte[] bytes)
         {
-            string result = COMPort.ႥႤ.Ⴓ(1269567082, 3, typeof(PrinterApi.UintByteCallB), 0);
+            string result = COMPort.Decoder.DecodeString(1269567082, 3, typeof(PrinterApi.UintByteCallB), 0);
             for (int i = 0; i < bytes.Length; i++)
             {
                 result = string.Concat(result,
                     RaldeRioDevice.DecodeString(59167450, 17, 3, 15),
-                    string.Format(COMPort.ႥႤ.Ⴓ(1269567420, 7, typeof(PrinterApi.UintRefUintCallC), 2), bytes[i]),
-                    COMPort.ႥႤ.Ⴓ(1269567409, 3, typeof(PrinterApi.NoArgCall), 13));
+                    string.Format(COMPort.Decoder.DecodeString(1269567420, 7, typeof(PrinterApi.UintRefUintCallC), 2), bytes[i]),
+                    COMPort.Decoder.DecodeString(1269567409, 3, typeof(PrinterApi.NoArgCall), 13));
             }
             return result;
         }

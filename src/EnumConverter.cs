@@ -43,7 +43,7 @@ namespace App.Printing
             TEnum result = (TEnum)Enum.Parse(typeof(TEnum), value);
             if (!result.IsDefined())
             {
-                throw new ArgumentException(String.Format(COMPort.ႥႤ.Ⴓ(1269567240, 8, typeof(PrinterApi.UintByteUintCall), 15), 
+                throw new ArgumentException(String.Format(COMPort.Decoder.DecodeString(1269567240, 8, typeof(PrinterApi.UintByteUintCall), 15), 
                     value, typeof(TEnum).Name));
             }
 

@@ -9,9 +9,4 @@ namespace App.Printing
     internal class NamedPrinterSettings
     {
     }
-
-    /// <summary>Owner type named by decoder calls.</summary>
-    internal class ႰႤ
-    {
-    }
 }

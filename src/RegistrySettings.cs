@@ -194,7 +194,7 @@ namespace App.Printing
             }
             else
             {
-                throw new InvalidOperationException(COMPort.ႥႤ.Ⴓ(1269567085, 4, typeof(ႰႤ), 11));
+                throw new InvalidOperationException(COMPort.Decoder.DecodeString(1269567085, 4, typeof(RegistrySettings), 11));
             }
 
             using (k)
