@@ -251,9 +251,9 @@ namespace Custom.RaldeRioAPI
             /// </summary>
             internal class DeviceData
             {
-                internal short s;   //!< Vendor ID
-                internal short Ⴀ;   //!< Product ID
-                internal string Ⴃ;  //!< Serial number
+                internal short VendorId;      //!< Vendor ID
+                internal short ProductId;     //!< Product ID
+                internal string SerialNumber; //!< Serial number
             }
         }
 

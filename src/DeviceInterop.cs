@@ -115,7 +115,7 @@ namespace App.Printing
             public Int16 VendorId;
             public Int16 ProductId;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
-            public string Manufacturer;
+            public string SerialNumber;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
             public string ProductName;
             public USBDevice.UsbInterfaceType InterfaceType;

@@ -21,18 +21,18 @@ namespace Custom.RaldeRioAPI
 
         public short VID
         {
-            internal set { deviceData.s = value; }
-            get { return deviceData.s; }
+            internal set { deviceData.VendorId = value; }
+            get { return deviceData.VendorId; }
         }
         public short PID
         {
-            set { deviceData.Ⴀ = value; }
-            get { return deviceData.Ⴀ; }
+            set { deviceData.ProductId = value; }
+            get { return deviceData.ProductId; }
         }
         public string SerialNumber
         {
-            set { deviceData.Ⴃ = value; }
-            get { return deviceData.Ⴃ; }
+            set { deviceData.SerialNumber = value; }
+            get { return deviceData.SerialNumber; }
         }
         public string PrinterName
         {
@@ -59,14 +59,14 @@ namespace Custom.RaldeRioAPI
         {
             VID = data.VendorId;
             PID = data.ProductId;
-            SerialNumber = data.Manufacturer;
+            SerialNumber = data.SerialNumber;
             PrinterName = data.ProductName;
             IntType = data.InterfaceType;
         }
         internal DeviceInterop.UsbDeviceData ToSnapshot()
         {
             DeviceInterop.UsbDeviceData snapshot = new DeviceInterop.UsbDeviceData();
-            snapshot.VendorId = VID; snapshot.ProductId = PID; snapshot.Manufacturer = SerialNumber; snapshot.ProductName = PrinterName; snapshot.InterfaceType = IntType;
+            snapshot.VendorId = VID; snapshot.ProductId = PID; snapshot.SerialNumber = SerialNumber; snapshot.ProductName = PrinterName; snapshot.InterfaceType = IntType;
             return snapshot;
         }
         public override string ToString()
