@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.InteropServices;
 using App.Printing;
 
 namespace Custom.RaldeRioAPI
@@ -199,18 +197,6 @@ namespace Custom.RaldeRioAPI
             return string.Format(LookUp(key - offset), arg);
         }
 
-        [System.Security.SecuritySafeCritical]
-        internal static TResult Format<T1, T2, TResult>(string format, T1 arg0, T2 arg1, int key1, int key2)
-        {
-            return (TResult)(object)string.Format(format, arg0, arg1);
-        }
-
-        [System.Security.SecuritySafeCritical]
-        internal static int GetLastErrorCode(char key1, char key2)
-        {
-            return Marshal.GetLastWin32Error();
-        }
-
         internal static class Decoder
         {
             [System.Security.SecuritySafeCritical]
@@ -232,18 +218,6 @@ namespace Custom.RaldeRioAPI
             internal static string DecodeString(int key, int offset, Type owner, int key2)
             {
                 return LookUp(key - offset);
-            }
-
-            [System.Security.SecuritySafeCritical]
-            internal static bool PointerEquals(IntPtr first, IntPtr second, char key1, char key2)
-            {
-                return first == second;
-            }
-
-            [System.Security.SecuritySafeCritical]
-            internal static bool Exists<T>(T path, char key1, char key2) where T : class
-            {
-                return File.Exists((string)(object)path);
             }
 
             /// <summary>

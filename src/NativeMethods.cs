@@ -1,5 +1,6 @@
 #region Using declarations
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using Custom.RaldeRioAPI;
 #endregion
@@ -15,10 +16,10 @@ namespace App.Printing
 
     #region Imported	
 		[DllImport("Kernel32.dll", SetLastError = true, CharSet = CharSet.Ansi, EntryPoint = "LoadLibrary")]
-		private static extern IntPtr LOADOTHERLIBRARY(string funamename);
+		private static extern IntPtr LoadLibrary(string fileName);
 		
 		[DllImport("Kernel32.dll", ExactSpelling = true, SetLastError = true, CharSet = CharSet.Ansi)]
-		private static extern IntPtr GetProcAddress(IntPtr cw_ModuleBaseAddi, string wrp_ProcessAddress);
+		private static extern IntPtr GetProcAddress(IntPtr module, string procName);
 		
 		[DllImport("Kernel32.dll", CharSet = CharSet.Ansi)]
 		private static extern bool FreeLibrary(IntPtr p);
@@ -29,46 +30,46 @@ namespace App.Printing
 
 		#endregion
 
-		public static Delegate GetDelegate<TDelegate>(string cu_LibraryName, string wrp_FuncName)
+		public static Delegate GetDelegate<TDelegate>(string libraryName, string functionName)
 		{
-			if (COMPort.ConversionHelper.PointerEquals(wrp_linedowcustomapi_lib, IntPtr.Zero, 'U', '*'))
+			if (libraryHandle == IntPtr.Zero)
 			{
-				wrp_linedowcustomapi_lib = LOADOTHERLIBRARY(cu_LibraryName);
+				libraryHandle = LoadLibrary(libraryName);
 			}
 
-			if (COMPort.ConversionHelper.PointerEquals(wrp_linedowcustomapi_lib, IntPtr.Zero, '\u0086', 'ù'))
+			if (libraryHandle == IntPtr.Zero)
 			{
-				int wrp_intgetlogicerr_count = COMPort.GetLastErrorCode('ȣ', 'ȣ');
-				if (wrp_intgetlogicerr_count == 126 && COMPort.ConversionHelper.Exists<string>(cu_LibraryName, 'ğ', 'ŏ'))
+				int errorCode = Marshal.GetLastWin32Error();
+				if (errorCode == 126 && File.Exists(libraryName))
 				{
 					ErrorLogger.Write(ErrorLogger.GetSource(), ErrorLogger.ErrorLevel, COMPort.DecodeString(1394001383, 6, null, 21));
-					throw new RaldeRioAPIWrapException(RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_MISSING_CPP_REDISTRIBUABLE_PACKAGE, COMPort.DecodeFormat(typeof(PrinterApi.UintRefUintCall), 1215258683, wrp_FuncName, 5));
+					throw new RaldeRioAPIWrapException(RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_MISSING_CPP_REDISTRIBUABLE_PACKAGE, COMPort.DecodeFormat(typeof(PrinterApi.UintRefUintCall), 1215258683, functionName, 5));
 				}
-				ErrorLogger.Write(ErrorLogger.GetSource(), ErrorLogger.ErrorLevel, COMPort.Format<object, object, string>(COMPort.DecodeString(1394001200, 0, null, 5), cu_LibraryName, wrp_intgetlogicerr_count, 941, 912));
-				throw new RaldeRioAPIWrapException(RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_LIBRARY_NOT_LOADED, COMPort.Format<object, object, string>(COMPort.DecodeString(1394001201, 1, null, 22), cu_LibraryName, COMPort.GetLastErrorCode('ϖ', 'ϖ'), 179, 142));
+				ErrorLogger.Write(ErrorLogger.GetSource(), ErrorLogger.ErrorLevel, string.Format(COMPort.DecodeString(1394001200, 0, null, 5), libraryName, errorCode));
+				throw new RaldeRioAPIWrapException(RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_LIBRARY_NOT_LOADED, string.Format(COMPort.DecodeString(1394001201, 1, null, 22), libraryName, Marshal.GetLastWin32Error()));
 			}
 
-			IntPtr funAddress = GetProcAddress(wrp_linedowcustomapi_lib, wrp_FuncName);
-			if (PrintBarcodeSettings.PointersDiffer(funAddress, IntPtr.Zero, 96, 56))
+			IntPtr funAddress = GetProcAddress(libraryHandle, functionName);
+			if (funAddress != IntPtr.Zero)
 			{
-				return PrintBarcodeSettings.GetDelegateForPointer<Type>(funAddress, typeof(TDelegate), 644, 691);
+				return Marshal.GetDelegateForFunctionPointer(funAddress, typeof(TDelegate));
 			}
 
-			ErrorLogger.Write(ErrorLogger.GetSource(), ErrorLogger.ErrorLevel, string.Format(COMPort.ConversionHelper.DecodeString(1269567060, 3, typeof(COMPort.Com_Settings_Baudrate), 15), wrp_FuncName));
+			ErrorLogger.Write(ErrorLogger.GetSource(), ErrorLogger.ErrorLevel, string.Format(COMPort.ConversionHelper.DecodeString(1269567060, 3, typeof(COMPort.Com_Settings_Baudrate), 15), functionName));
 			throw new RaldeRioAPIWrapException(RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_LIBRARY_MISALIGNMENT, string.Format(USBDevice.DecodeString(null, 1375503335, null, 5), Marshal.GetLastWin32Error()));
 		}
 	
 		public static bool UnloadLibrary()
 		{
-			bool lint_return_flow_control = false;
-			if (PrintBarcodeSettings.PointersDiffer(wrp_linedowcustomapi_lib, IntPtr.Zero, 272, 328))
+			bool result = false;
+			if (libraryHandle != IntPtr.Zero)
 			{
-				lint_return_flow_control = FreeLibrary(wrp_linedowcustomapi_lib);
-				wrp_linedowcustomapi_lib = IntPtr.Zero;
+				result = FreeLibrary(libraryHandle);
+				libraryHandle = IntPtr.Zero;
 			}
-			return lint_return_flow_control;
+			return result;
 		}
-		static IntPtr wrp_linedowcustomapi_lib = IntPtr.Zero;
+		static IntPtr libraryHandle = IntPtr.Zero;
 
 		public NativeMethods()
 		{			

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using App.Printing;
 
 namespace Custom.RaldeRioAPI
@@ -87,18 +86,6 @@ namespace Custom.RaldeRioAPI
                 "Alignment = " + Alignment + "\r\n" +
                 "HRI Position = " + HriPosition + "\r\n" +
                 "Type = " + Symbology;
-        }
-
-        [System.Security.SecuritySafeCritical]
-        internal static bool PointersDiffer(IntPtr first, IntPtr second, int key1, int key2)
-        {
-            return first != second;
-        }
-
-        [System.Security.SecuritySafeCritical]
-        internal static Delegate GetDelegateForPointer<T>(IntPtr pointer, T delegateType, int key1, int key2) where T : Type
-        {
-            return Marshal.GetDelegateForFunctionPointer(pointer, delegateType);
         }
     }
 }
