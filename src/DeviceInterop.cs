@@ -184,22 +184,22 @@ namespace App.Printing
         }
 
         /// <summary>
-        /// Structure for saving the downloaded image information
+        /// Storage structure for submitting Ethernet device data
         /// </summary>
         [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
         internal struct DocumentInfoData
         {
-            /// <summary> Image File Name </summary>
+            /// <summary> IP address </summary>
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
-            public string Title;
-            /// <summary> Image memory capacity </summary>
-            public uint Count;
-            /// <summary> Image name in the printer </summary>
+            public string IPAddress;
+            /// <summary> IP port </summary>
+            public uint IPPort;
+            /// <summary> MAC address </summary>
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
-            public string Author;
-            /// <summary> Image cache file path (absolute path) </summary>
+            public string MACAddress;
+            /// <summary> Device name </summary>
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
-            public string Comment;
+            public string DeviceName;
             /// <summary> 保留字段 </summary>
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1024 * 2)]
             public byte[] Payload;

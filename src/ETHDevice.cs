@@ -26,14 +26,14 @@ namespace Custom.RaldeRioAPI
 		 */
 		private string IPAddress_m;
 
-		private PrintBarcodeSettings.SettingsStore ethDev_ralderioapiwrap = new PrintBarcodeSettings.SettingsStore();
+		private PrintBarcodeSettings.SettingsStore settings = new PrintBarcodeSettings.SettingsStore();
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ETHDevice"/> class.
 		/// </summary>
 		public ETHDevice()
 		{		
-			this.ethDev_ralderioapiwrap = new PrintBarcodeSettings.SettingsStore();
+			this.settings = new PrintBarcodeSettings.SettingsStore();
 			this.IPAddress = COMPort.ConversionHelper.DecodeString(1269567080, 1, typeof(PrinterApi.UintIntPtrRefCall), 2);
 			this.IPPort = 9100u;
 			this.MACAddress = COMPort.ConversionHelper.DecodeString(1269567085, 4, typeof(COMPort.Com_Settings_StopBits), 2);
@@ -68,11 +68,11 @@ namespace Custom.RaldeRioAPI
 		{
 			get
 			{
-				return this.ethDev_ralderioapiwrap.IPPort;
+				return this.settings.IPPort;
 			}
 			set
 			{
-				this.ethDev_ralderioapiwrap.IPPort = value;
+				this.settings.IPPort = value;
 			}
 		}
 
@@ -86,11 +86,11 @@ namespace Custom.RaldeRioAPI
 		{
 			get
 			{
-				return this.ethDev_ralderioapiwrap.MACAddress;
+				return this.settings.MACAddress;
 			}
 			internal set
 			{
-				this.ethDev_ralderioapiwrap.MACAddress = value;
+				this.settings.MACAddress = value;
 			}
 		}
 
@@ -104,11 +104,11 @@ namespace Custom.RaldeRioAPI
 		{
 			get
 			{
-				return this.ethDev_ralderioapiwrap.DeviceName;
+				return this.settings.DeviceName;
 			}
 			internal set
 			{
-				this.ethDev_ralderioapiwrap.DeviceName = value;
+				this.settings.DeviceName = value;
 			}
 		}
 
@@ -118,10 +118,10 @@ namespace Custom.RaldeRioAPI
 		/// <param name="pVal">The native device record.</param>
 		internal ETHDevice(DeviceInterop.DocumentInfoData pVal)
 		{
-			this.IPAddress = pVal.Title;
-			this.IPPort = pVal.Count;
-			this.MACAddress = pVal.Author;
-			this.DeviceName = pVal.Comment;
+			this.IPAddress = pVal.IPAddress;
+			this.IPPort = pVal.IPPort;
+			this.MACAddress = pVal.MACAddress;
+			this.DeviceName = pVal.DeviceName;
 		}
 
 		/// <summary>
@@ -132,12 +132,12 @@ namespace Custom.RaldeRioAPI
         /// </returns>
 		internal DeviceInterop.DocumentInfoData ToSettings()
 		{
-			DeviceInterop.DocumentInfoData wun = default(DeviceInterop.DocumentInfoData);
-			wun.Title = this.IPAddress;
-			wun.Count = this.IPPort;
-			wun.Author = this.MACAddress;
-			wun.Comment = this.DeviceName;
-			return wun;
+			DeviceInterop.DocumentInfoData data = default(DeviceInterop.DocumentInfoData);
+			data.IPAddress = this.IPAddress;
+			data.IPPort = this.IPPort;
+			data.MACAddress = this.MACAddress;
+			data.DeviceName = this.DeviceName;
+			return data;
 		}
 
 		/// <summary>
