@@ -276,14 +276,14 @@ namespace Custom.RaldeRioAPI
                 throw commException;
             }
 
-            object oRetStatus = new PrinterStatus(stPrinterState, status);
+            PrinterStatus retStatus = new PrinterStatus(stPrinterState, status);
 
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("Status : {0}", status));
-            TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("PrinterStatus : {0}", oRetStatus as PrinterStatus));
+            TraceLog.Write(TraceLog.GetLogger(), TraceLog.ValueTrace, string.Format("PrinterStatus : {0}", retStatus));
 
             TraceLog.Write(TraceLog.GetLogger(), TraceLog.FuncTrace, "RaldeRioDevice.GetPrinterFullStatus() End");
 
-            return oRetStatus as PrinterStatus;
+            return retStatus;
         }
 
         public void PrintText(string strText, bool bAddLF = false)
