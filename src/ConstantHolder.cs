@@ -20,6 +20,6 @@ namespace App.Printing
 {
     internal sealed class ConstantHolder
     {
-        public static UInt32 DefaultValue = 0x0101;
+        public static UInt32 ExpectedLibraryVersion = 0x0101;
     }
 }

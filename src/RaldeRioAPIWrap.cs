@@ -127,9 +127,9 @@ namespace Custom.RaldeRioAPI
             dwLibraryVersion = (uint)objVariable;
 
             Logger.Write(Logger.GetLogger(), Logger.Info, "Hardware library version: " + dwLibraryVersion.ToString());
-            Logger.Write(Logger.GetLogger(), Logger.Info, "Expected library version: " + ConstantHolder.DefaultValue.ToString());
+            Logger.Write(Logger.GetLogger(), Logger.Info, "Expected library version: " + ConstantHolder.ExpectedLibraryVersion.ToString());
 
-            if (dwLibraryVersion != ConstantHolder.DefaultValue)
+            if (dwLibraryVersion != ConstantHolder.ExpectedLibraryVersion)
             {
                 throw new RaldeRioAPIWrapException(
                     RaldeRioAPIWrapException.RaldeRioAPIWrapError.ERR_LIBRARY_INCOMPATIBLE_DLL);
