@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using Custom.RaldeRioAPI;
 using Microsoft.Win32;
-using App.Printing;
 
 namespace App.Printing
 {
